@@ -1,0 +1,17 @@
+using Microsoft.Xna.Framework;
+
+namespace XNA_SIMPLE_ENGINE
+{
+    public class EXPLOSION
+    {
+        public Vector3 position;
+        public GAME_MAP.EMITTER emitter;
+
+        public EXPLOSION(ref Vector3 position, ref GAME_MAP.EMITTER emitter)
+        {
+            this.position = position;
+            GAME_MAP.EMITTER.Copy(ref emitter, ref this.emitter);
+            emitter.TraslateEmitArea(ref position);
+        }
+    }
+}

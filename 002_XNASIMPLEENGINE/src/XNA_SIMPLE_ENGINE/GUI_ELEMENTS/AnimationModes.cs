@@ -1,0 +1,8 @@
+namespace GUI_ELEMENTS
+{
+    public enum AnimationModes : int
+    {
+        NONE,
+        SCROLL
+    }
+}
