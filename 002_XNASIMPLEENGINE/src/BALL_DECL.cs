@@ -3,12 +3,6 @@ using Microsoft.Xna.Framework.Graphics;
 
 namespace XNA_SIMPLE_ENGINE
 {
-    public enum Side
-    {
-        LEFT,
-        RIGHT
-    }
-
     public struct BALL
     {
         public const float minEnergyHaloSize = 14.0f;

@@ -10,8 +10,8 @@ namespace XNA_SIMPLE_ENGINE
         public EXPLOSION(ref Vector3 position, ref GAME_MAP.EMITTER emitter)
         {
             this.position = position;
-            GAME_MAP.EMITTER.Copy(ref emitter, ref this.emitter);
-            emitter.TraslateEmitArea(ref position);
+            GAME_MAP.EMITTER.Copy(ref emitter, out this.emitter);
+            this.emitter.TraslateEmitArea(ref position);
         }
     }
 }

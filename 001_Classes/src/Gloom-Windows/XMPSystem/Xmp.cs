@@ -554,7 +554,7 @@ namespace GAME_MAP
 
     public enum MessengerState
     {
-        COLLIDING=0,EMPTY
+        COLLIDING=0,EMPTY,SEND_MESSAGES=COLLIDING,ENABLED
     }
 
     public struct PARTICLE
