@@ -22,7 +22,8 @@ namespace Microsoft.Xna.Framework
 
         public static float Lerp(float value1, float value2, float amount)
         {
-            return value1 + (value2 - value1) * amount;
+            // exact at both ends: amount 1 gives value2 itself
+            return value1 * (1 - amount) + value2 * amount;
         }
 
         public static float Clamp(float value, float min, float max)

@@ -64,17 +64,13 @@ namespace Microsoft.Xna.Framework
 
         public static Vector2 Lerp(Vector2 value1, Vector2 value2, float amount)
         {
-            return new Vector2(
-                value1.X + (value2.X - value1.X) * amount,
-                value1.Y + (value2.Y - value1.Y) * amount);
+            return new Vector2(MathHelper.Lerp(value1.X, value2.X, amount), MathHelper.Lerp(value1.Y, value2.Y, amount));
         }
 
         public static void Lerp(ref Vector2 value1, ref Vector2 value2, float amount, out Vector2 result)
         {
             // computed before writing: result may be the same variable as value1 or value2
-            float x = value1.X + (value2.X - value1.X) * amount;
-            float y = value1.Y + (value2.Y - value1.Y) * amount;
-            result = new Vector2(x, y);
+            result = Lerp(value1, value2, amount);
         }
 
         public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.X + b.X, a.Y + b.Y); }

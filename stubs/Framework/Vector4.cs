@@ -47,7 +47,8 @@ namespace Microsoft.Xna.Framework
 
         public static Vector4 Lerp(Vector4 value1, Vector4 value2, float amount)
         {
-            return value1 + (value2 - value1) * amount;
+            return new Vector4(MathHelper.Lerp(value1.X, value2.X, amount), MathHelper.Lerp(value1.Y, value2.Y, amount),
+                MathHelper.Lerp(value1.Z, value2.Z, amount), MathHelper.Lerp(value1.W, value2.W, amount));
         }
 
         public static Vector4 operator +(Vector4 a, Vector4 b) { return new Vector4(a.X + b.X, a.Y + b.Y, a.Z + b.Z, a.W + b.W); }

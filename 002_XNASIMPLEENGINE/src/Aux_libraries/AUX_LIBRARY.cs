@@ -146,7 +146,7 @@ namespace AUX_LIBRARY
                 //restituisce il valore intero del numero arrotondato all'intero più vicino
                 public static int Round(float f)
                     {
-                        int s = (int)f;
+                        int s = (int)Math.Floor(f);
                         float z = f - s;
                         if (z >= 0.5)
                             {

@@ -310,6 +310,7 @@ namespace XNA_SIMPLE_ENGINE
             {
                 mainMap.body.lights[i].position = gameFloors[floorIndex].lightsPositions[i];
                 mainMap.body.lights[i].collisionSphere.Center = mainMap.body.lights[i].position;
+                mainMap.body.lights[i].BuildMatrices();
             }
         }
 
@@ -605,8 +606,8 @@ namespace XNA_SIMPLE_ENGINE
                 player.Update(ref deltaTime, ref keyboardState, ref oldKeyboardState, ref oldPadStates[i], ref currentPadStates[i], ref camera);
 
                 // every player stays in his own half of the playing field
-                float minX = player.leftSide ? playingField.Min.X + 30 : 40;
-                float maxX = player.leftSide ? -40 : playingField.Max.X - 30;
+                float minX = player.leftSide ? playingField.Min.X + 50 : 40;
+                float maxX = player.leftSide ? -40 : playingField.Max.X - 50;
                 if (player.position.X < minX || player.position.X > maxX)
                 {
                     player.position.X = MathHelper.Clamp(player.position.X, minX, maxX);
@@ -797,10 +798,11 @@ namespace XNA_SIMPLE_ENGINE
                     continue;
 
                 BoundingSphere sphere = player.collisionSpheres[touched];
+                float towardsOpponent = player.leftSide ? 1 : -1;
                 Vector3 normal = balls[b].position - sphere.Center;
                 normal.Y = 0;
                 if (normal.LengthSquared() < 0.0001f)
-                    normal = new Vector3(player.leftSide ? 1 : -1, 0, 0);
+                    normal = new Vector3(towardsOpponent, 0, 0);
                 normal.Normalize();
 
                 // out of the paddle
@@ -808,6 +810,13 @@ namespace XNA_SIMPLE_ENGINE
                 balls[b].position.Y = ballSpawnPosition.Y;
                 balls[b].collisionSphere.Center = balls[b].position;
 
+                // the back of the shuttle only bounces the ball
+                if (normal.X * towardsOpponent <= 0)
+                {
+                    if (Vector3.Dot(balls[b].velocity, normal) < 0)
+                        balls[b].velocity = Vector3.Reflect(balls[b].velocity, normal);
+                    continue;
+                }
                 if (Vector3.Dot(balls[b].velocity, normal) >= 0 && balls[b].lastHitPlayerIndex == i)
                     continue;
 
@@ -815,7 +824,6 @@ namespace XNA_SIMPLE_ENGINE
                 if (Vector3.Dot(balls[b].velocity, normal) < 0)
                     balls[b].velocity = Vector3.Reflect(balls[b].velocity, normal);
                 balls[b].velocity += normal * (8.0f + player.hitPower * 0.005f);
-                float towardsOpponent = player.leftSide ? 1 : -1;
                 if (balls[b].velocity.X * towardsOpponent < 10.0f)
                     balls[b].velocity.X = 10.0f * towardsOpponent;
                 balls[b].velocity.Y = 0;
