@@ -633,11 +633,13 @@ namespace XNA_SIMPLE_ENGINE
             PLAYER player = players[playerIndex].player;
             ENGINE_GLOBALS.cpuPad[playerIndex].SetAtRest();
 
+            // easy: late, careless and blind to where the ball goes; challenging: quick and precise
             float reactionTime, aimError;
+            bool predicts = true;
             switch (ENGINE_GLOBALS.difficultyLevel)
             {
-                case Difficulty.EASY: reactionTime = 0.5f; aimError = 110.0f; break;
-                case Difficulty.MEDIUM: reactionTime = 0.25f; aimError = 50.0f; break;
+                case Difficulty.EASY: reactionTime = 1.0f; aimError = 220.0f; predicts = false; break;
+                case Difficulty.MEDIUM: reactionTime = 0.3f; aimError = 80.0f; break;
                 default: reactionTime = 0.05f; aimError = 10.0f; break;
             }
 
@@ -664,7 +666,7 @@ namespace XNA_SIMPLE_ENGINE
             {
                 cpuReactionElapsed[playerIndex] = 0;
                 float predictedZ = balls[target].position.Z;
-                if (bestTime < 5.0f)
+                if (predicts && bestTime < 5.0f)
                     predictedZ += balls[target].velocity.Z * ballSubSteps * bestTime;
 
                 // the walls reflect the ball: fold the prediction inside the field
