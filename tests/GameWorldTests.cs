@@ -28,6 +28,16 @@ namespace SpacePong.Tests
             world.balls[ball].lastHitPlayerIndex = lastHitPlayer;
         }
 
+        // an active bonus under the ball waiting in the centre
+        static BONUS_PLACE AddActiveBonus(GAME_WORLD world, BonusType type)
+        {
+            Vector3 position = new Vector3(0, -10, 0);
+            BONUS_PLACE bonus = new BONUS_PLACE(ref position, type);
+            bonus.SetState(BonusPlaceStates.ACTIVE);
+            world.bonusPlaces.Add(bonus);
+            return bonus;
+        }
+
         static void Hold(PlayerIndex player, float leftTrigger, Vector2 stick, params Buttons[] buttons)
         {
             GamePad.SetState(player, new GamePadState(stick, Vector2.Zero, leftTrigger, 0, buttons));
@@ -194,10 +204,7 @@ namespace SpacePong.Tests
         public void Add10BonusGrowsTheJackpotAndDisappears()
         {
             GAME_WORLD world = Match();
-            Vector3 position = new Vector3(0, -10, 0);
-            BONUS_PLACE bonus = new BONUS_PLACE(ref position, BonusType.ADD_10);
-            bonus.SetState(BonusPlaceStates.ACTIVE);
-            world.bonusPlaces.Add(bonus);
+            BONUS_PLACE bonus = AddActiveBonus(world, BonusType.ADD_10);
 
             GameDriver.Update(world, 1);
 
@@ -222,10 +229,7 @@ namespace SpacePong.Tests
         public void MultiballAddsABallThatEndsAfterAFewGoals()
         {
             GAME_WORLD world = Match();
-            Vector3 position = new Vector3(0, -10, 0);
-            BONUS_PLACE bonus = new BONUS_PLACE(ref position, BonusType.MULTIBALL);
-            bonus.SetState(BonusPlaceStates.ACTIVE);
-            world.bonusPlaces.Add(bonus);
+            AddActiveBonus(world, BonusType.MULTIBALL);
             GameDriver.Update(world, 1);
             Assert.Equal(2, world.ballsCount);
 
@@ -297,10 +301,16 @@ namespace SpacePong.Tests
         public void TimeLimitBeepsAndEndsWhenTheScoresDiffer()
         {
             GAME_WORLD world = GameDriver.NewWorld(false);
-            ENGINE_GLOBALS.currentTimeLimit = 3;
+            ENGINE_GLOBALS.currentTimeLimit = 60;
             world.InitializeMatch(false);
             Place(world, 0, new Vector3(0, BallY, 0), Vector3.Zero, -1);
 
+            GameDriver.Update(world, 1);
+            Assert.Equal("0 : 59", world.timer.GetTimeString());
+
+            ENGINE_GLOBALS.currentTimeLimit = 3;
+            world.InitializeMatch(false);
+            Place(world, 0, new Vector3(0, BallY, 0), Vector3.Zero, -1);
             GameDriver.Update(world, 150);
             Assert.True(world.timer.TimeIsUp());
             Assert.True(world.gameAudio.timeBeep.IsPlaying);

@@ -12,17 +12,6 @@ namespace SpacePong.Tests
 {
     public class GuiWidgetsTests
     {
-        class DeviceGame : Game { }
-
-        // A 1280x720 stand-in device, as the game has after its first frame.
-        static GraphicsDeviceManager Device()
-        {
-            DeviceGame game = new DeviceGame();
-            GraphicsDeviceManager graphics = new GraphicsDeviceManager(game);
-            game.Step();
-            return graphics;
-        }
-
         static void Input(Buttons button = Buttons.None, Keys key = Keys.None)
         {
             GamePad.SetState(PlayerIndex.One, new GamePadState(Vector2.Zero, Vector2.Zero, 0, 0, button));
@@ -42,7 +31,7 @@ namespace SpacePong.Tests
 
         static MENU_MANAGER Menu(params MENU_ITEM_LIST[] lists)
         {
-            GraphicsDeviceManager graphics = Device();
+            GraphicsDeviceManager graphics = GameDriver.Device();
             MENU_MANAGER menu = new MENU_MANAGER(ref graphics, new GameServiceContainer(), "menu.xgs", "menu.xwb", "menu.xsb");
             menu.menuItemLists.AddRange(lists);
             menu.Update(Frame); // at rest: the next input is read at once
@@ -190,7 +179,7 @@ namespace SpacePong.Tests
         [Fact]
         public void Message_AddedFadesInAndIsDismissedOnReleaseOfX()
         {
-            GraphicsDeviceManager graphics = Device();
+            GraphicsDeviceManager graphics = GameDriver.Device();
             SPRITE_MESSAGE_MANAGER messages = new SPRITE_MESSAGE_MANAGER(ref graphics, new GameServiceContainer());
             try
             {
@@ -225,7 +214,7 @@ namespace SpacePong.Tests
         [InlineData(Buttons.None, Keys.Enter)]
         public void Message_StackedBelowTheLast_DismissedNewestFirst(Buttons button, Keys key)
         {
-            GraphicsDeviceManager graphics = Device();
+            GraphicsDeviceManager graphics = GameDriver.Device();
             SPRITE_MESSAGE_MANAGER messages = new SPRITE_MESSAGE_MANAGER(ref graphics, new GameServiceContainer());
             try
             {
@@ -257,7 +246,7 @@ namespace SpacePong.Tests
         [InlineData(AlignModes.RIGHT, AlignModes.CENTER, 20, 860, 197, 420)]
         public void Message_Aligned(AlignModes x, AlignModes y, int textLength, int expectedX, int expectedY, int expectedWidth)
         {
-            GraphicsDeviceManager graphics = Device();
+            GraphicsDeviceManager graphics = GameDriver.Device();
             SPRITE_MESSAGE_MANAGER messages = new SPRITE_MESSAGE_MANAGER(ref graphics, new GameServiceContainer());
 
             messages.AddMessage(new string('W', textLength), x, y);
@@ -272,7 +261,7 @@ namespace SpacePong.Tests
 
         static PROGRESSBAR Bar(bool vertical)
         {
-            GraphicsDeviceManager graphics = Device();
+            GraphicsDeviceManager graphics = GameDriver.Device();
             ContentManager content = new ContentManager(new GameServiceContainer());
             return new PROGRESSBAR(ref graphics, ref content, "Content\\TEXTURES\\boostBar", vertical, new Vector2(20, 330), 100);
         }
@@ -369,7 +358,7 @@ namespace SpacePong.Tests
         [Fact]
         public void TitleSafeArea_CentredPercentageOfTheScreen()
         {
-            GraphicsDeviceManager graphics = Device();
+            GraphicsDeviceManager graphics = GameDriver.Device();
             Assert.Equal(new Rectangle(64, 36, 1152, 648), AuxLibrary.GetTitleSafeArea(ref graphics, 0.9f));
         }
 

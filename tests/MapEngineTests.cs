@@ -10,8 +10,6 @@ namespace SpacePong.Tests
 {
     public class MapEngineTests
     {
-        class DeviceGame : Game { }
-
         // Reads a map through the game's xmpReader and runs MAP.LoadData on a stand-in device, as GAME_WORLD does.
         static MAP LoadMap(string rootDirectory, string asset)
         {
@@ -19,9 +17,7 @@ namespace SpacePong.Tests
             content.RootDirectory = rootDirectory;
             MAP map = content.Load<MAP>(asset);
 
-            DeviceGame game = new DeviceGame();
-            GraphicsDeviceManager graphics = new GraphicsDeviceManager(game);
-            game.Step();
+            GraphicsDeviceManager graphics = GameDriver.Device();
             Matrix projection = Matrix.Identity;
             map.LoadData(ref content, ref graphics, "Content\\MODELS", "Content\\TEXTURES", "Content\\EFFECTS", ShadingQuality.HIGH, ref projection);
             return map;

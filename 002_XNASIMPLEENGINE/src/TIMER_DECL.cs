@@ -29,7 +29,7 @@ namespace XNA_SIMPLE_ENGINE
             this.totalSeconds -= timeDelta;
             if (this.totalSeconds <= 0.0f)
             {
-                this.totalSeconds = 60;
+                this.totalSeconds += 60;
                 this.totalMinutes--;
             }
             this.minutes = (int)this.totalMinutes;

@@ -1210,13 +1210,7 @@ namespace XNA_SIMPLE_ENGINE
                         InitializeMatch(true);
                         break;
                     case "SWAP TABLE":
-                        // only the full version allows to swap the table
-                        if (!Guide.IsTrialMode)
-                        {
-                            gameAudio.PlayMenuAccept();
-                            SelectNextFloor();
-                            InitializeMatch(true);
-                        }
+                        SwapTable();
                         break;
                     case "QUIT":
                         gameAudio.PlayMenuAccept();
@@ -1224,6 +1218,18 @@ namespace XNA_SIMPLE_ENGINE
                         break;
                 }
             }
+        }
+
+        /// <summary>
+        /// only the full version allows to swap the table: the match restarts on the next one
+        /// </summary>
+        private void SwapTable()
+        {
+            if (Guide.IsTrialMode)
+                return;
+            gameAudio.PlayMenuAccept();
+            SelectNextFloor();
+            InitializeMatch(true);
         }
 
         private void Resume()
@@ -1406,12 +1412,7 @@ namespace XNA_SIMPLE_ENGINE
                         InitializeMatch(true);
                         break;
                     case "SWAP TABLE":
-                        if (!Guide.IsTrialMode)
-                        {
-                            gameAudio.PlayMenuAccept();
-                            SelectNextFloor();
-                            InitializeMatch(true);
-                        }
+                        SwapTable();
                         break;
                     case "QUIT":
                         gameAudio.PlayMenuAccept();
