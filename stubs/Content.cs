@@ -156,7 +156,6 @@ namespace Microsoft.Xna.Framework.Content
 
         public string ReadString() { return Next(); }
         public int ReadInt32() { return int.Parse(Next(), CultureInfo.InvariantCulture); }
-        public float ReadSingle() { return float.Parse(Next(), CultureInfo.InvariantCulture); }
         public double ReadDouble() { return double.Parse(Next(), CultureInfo.InvariantCulture); }
 
         public bool ReadBoolean()

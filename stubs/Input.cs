@@ -173,7 +173,7 @@ namespace Microsoft.Xna.Framework.Input
         }
     }
 
-    public enum Keys { None = 0, Enter = 13, Escape = 27, Space = 32, Left = 37, Up = 38, Right = 39, Down = 40 }
+    public enum Keys { None = 0, Enter = 13, Left = 37, Up = 38, Right = 39, Down = 40 }
 
     public struct KeyboardState
     {

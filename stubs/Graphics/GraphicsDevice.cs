@@ -7,18 +7,17 @@ using System.Text;
 
 namespace Microsoft.Xna.Framework.Graphics
 {
-    public enum SurfaceFormat { Color, Single, Unknown }
-    public enum DepthFormat { Depth15Stencil1, Depth24, Depth24Stencil4, Depth24Stencil8, Depth24Stencil8Single, Unknown }
+    public enum SurfaceFormat { Color, Single }
+    public enum DepthFormat { Depth15Stencil1, Depth24, Depth24Stencil4, Depth24Stencil8, Depth24Stencil8Single }
     public enum MultiSampleType { None, FourSamples }
-    public enum DeviceType { Hardware, Reference }
-    public enum Blend { One, Zero, SourceAlpha, InverseSourceAlpha }
-    public enum BlendFunction { Add, Subtract }
-    public enum CompareFunction { Always, Never, Less, LessEqual, Greater }
-    public enum CullMode { None, CullClockwiseFace, CullCounterClockwiseFace }
-    public enum PrimitiveType { PointList, LineList, TriangleList, TriangleStrip }
+    public enum DeviceType { Hardware }
+    public enum Blend { SourceAlpha, InverseSourceAlpha }
+    public enum BlendFunction { Add }
+    public enum CompareFunction { Always }
+    public enum CullMode { None, CullCounterClockwiseFace }
+    public enum PrimitiveType { PointList, TriangleList }
     public enum BufferUsage { None, WriteOnly }
     public enum CubeMapFace { PositiveX, NegativeX, PositiveY, NegativeY, PositiveZ, NegativeZ }
-    public enum TextureUsage { None }
 
     public struct Viewport
     {
@@ -212,9 +211,9 @@ namespace Microsoft.Xna.Framework.Graphics
         }
     }
 
-    public enum VertexElementFormat { Single, Vector2, Vector3, Vector4, Color }
+    public enum VertexElementFormat { Single, Vector2, Vector3, Color }
     public enum VertexElementMethod { Default }
-    public enum VertexElementUsage { Position, PointSize, TextureCoordinate, Color, Normal }
+    public enum VertexElementUsage { Position, PointSize, TextureCoordinate, Color }
 
     public struct VertexElement
     {

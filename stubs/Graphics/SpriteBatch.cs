@@ -5,9 +5,9 @@ using System;
 
 namespace Microsoft.Xna.Framework.Graphics
 {
-    public enum SpriteBlendMode { None, AlphaBlend, Additive }
-    public enum SpriteSortMode { Deferred, Immediate, Texture, BackToFront, FrontToBack }
-    public enum SaveStateMode { None, SaveState }
+    public enum SpriteBlendMode { AlphaBlend }
+    public enum SpriteSortMode { Deferred, Texture }
+    public enum SaveStateMode { SaveState }
     [Flags]
     public enum SpriteEffects { None = 0, FlipHorizontally = 1, FlipVertically = 2 }
 
@@ -33,7 +33,6 @@ namespace Microsoft.Xna.Framework.Graphics
 
         public SpriteBatch(GraphicsDevice graphicsDevice) { GraphicsDevice = graphicsDevice; }
 
-        public void Begin() { }
         public void Begin(SpriteBlendMode blendMode, SpriteSortMode sortMode, SaveStateMode stateMode) { }
         public void End() { }
 
