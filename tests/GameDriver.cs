@@ -98,6 +98,59 @@ namespace SpacePong.Tests
             Press(game, PlayerIndex.One, buttons);
         }
 
+        /// <summary>Deletes the test's records folder and resets the shared state.</summary>
+        public static void Cleanup()
+        {
+            if (Directory.Exists(StorageDevice.RootDirectory))
+                Directory.Delete(StorageDevice.RootDirectory, true);
+            ResetState();
+        }
+
+        public static void StepUntil(engineMain game, Func<bool> done, int maxFrames = 600)
+        {
+            for (int i = 0; i < maxFrames && !done(); i++)
+                game.Step();
+        }
+
+        /// <summary>To the end of the fade between two menus, then a frame for the new menu to read the pads at rest.</summary>
+        public static void Settle(engineMain game)
+        {
+            StepUntil(game, () => !game.menuFadeAnimation, 60);
+            game.Step();
+        }
+
+        /// <summary>Moves down the given items of the menu on show and chooses with A.</summary>
+        public static void Choose(engineMain game, int downs, PlayerIndex pad = PlayerIndex.One)
+        {
+            for (int i = 0; i < downs; i++)
+                Press(game, pad, Buttons.DPadDown);
+            Press(game, pad, Buttons.A);
+            Settle(game);
+        }
+
+        /// <summary>A new run on its main menu: the title screen skipped with A.</summary>
+        public static engineMain MainMenu()
+        {
+            engineMain game = Start();
+            StepUntil(game, () => game.currentMenu == engineMain.MenuTypes.TITLE_SCREEN && !game.menuFadeAnimation);
+            Press(game, Buttons.A);
+            Settle(game);
+            Xunit.Assert.Equal(engineMain.MenuTypes.MAIN_MENU, game.currentMenu);
+            return game;
+        }
+
+        /// <summary>A new run on the table select: PLAY, then NEXT in the match menu (a second pad joins first if asked).</summary>
+        public static engineMain TableSelect(bool secondPadJoins = false)
+        {
+            engineMain game = MainMenu();
+            Choose(game, 0);
+            if (secondPadJoins)
+                Press(game, PlayerIndex.Two, Buttons.A);
+            Choose(game, 0);
+            Xunit.Assert.Equal(engineMain.MenuTypes.TABLE_SELECT_MENU, game.currentMenu);
+            return game;
+        }
+
         /// <summary>The screen of the last frame: the texts drawn, grouped by surface.</summary>
         public static string Screen { get { return GraphicsDevice.LastScreen; } }
 

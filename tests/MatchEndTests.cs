@@ -18,9 +18,7 @@ namespace SpacePong.Tests
         // the trial mode, the signed-in gamers, the storage and the victories go back as a new run finds them
         public void Dispose()
         {
-            if (Directory.Exists(StorageDevice.RootDirectory))
-                Directory.Delete(StorageDevice.RootDirectory, true);
-            GameDriver.ResetState();
+            GameDriver.Cleanup();
         }
 
         // ---------------------------------------------------------------- helpers
@@ -130,20 +128,12 @@ namespace SpacePong.Tests
         [Fact]
         public void PauseMenu_Quit_EngineReturnsToTheMainMenu()
         {
-            engineMain game = GameDriver.Start();
-            Func<engineMain.MenuTypes, bool> ready = menu => game.currentMenu == menu && !game.menuFadeAnimation;
-            Until(game, () => ready(engineMain.MenuTypes.TITLE_SCREEN));
+            engineMain game = GameDriver.TableSelect();
+            GameDriver.Choose(game, 0);             // the difficulty: MEDIUM
             GameDriver.Press(game, Buttons.A);
-            foreach (engineMain.MenuTypes menu in new[] { engineMain.MenuTypes.MAIN_MENU, engineMain.MenuTypes.MATCH_MENU,
-                engineMain.MenuTypes.TABLE_SELECT_MENU, engineMain.MenuTypes.DEFFICULTY_SELECT })
-            {
-                Until(game, () => ready(menu));
-                GameDriver.Frames(game, 1);          // the menu reads the pad at rest once before a press counts
-                GameDriver.Press(game, Buttons.A);   // PLAY, the match options, the table, MEDIUM
-            }
             Assert.Equal(engineMain.GameState.GAME_WORLD, game.currentState);
             GAME_WORLD world = GameDriver.World(game);
-            Until(game, () => world.currentState == WorldStates.INGAME);
+            GameDriver.StepUntil(game, () => world.currentState == WorldStates.INGAME);
 
             GameDriver.Press(game, Buttons.Start);
             Assert.Contains("PAUSE | RESUME", GameDriver.Screen);
@@ -154,13 +144,6 @@ namespace SpacePong.Tests
             Assert.Equal(engineMain.GameState.GAME_MENU, game.currentState);
             Assert.Equal(engineMain.MenuTypes.MAIN_MENU, game.currentMenu);
             Assert.Contains("PLAY | HOW TO PLAY | HIGHSCORES | CREDITS | EXIT", GameDriver.Screen);
-        }
-
-        static void Until(engineMain game, Func<bool> condition)
-        {
-            for (int frame = 0; frame < 600 && !condition(); frame++)
-                game.Step();
-            Assert.True(condition(), GameDriver.Screen);
         }
 
         // ---------------------------------------------------------------- match end

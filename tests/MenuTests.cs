@@ -23,9 +23,7 @@ namespace SpacePong.Tests
 
         public void Dispose()
         {
-            if (Directory.Exists(StorageDevice.RootDirectory))
-                Directory.Delete(StorageDevice.RootDirectory, true);
-            ResetState();
+            Cleanup();
         }
 
         // the texts of the menu on show: the surface engineMain draws its current menu on ("" if it shows none)
@@ -38,55 +36,11 @@ namespace SpacePong.Tests
             return "";
         }
 
-        static void StepUntil(engineMain game, Func<bool> done, int maxFrames = 400)
-        {
-            for (int i = 0; i < maxFrames && !done(); i++)
-                game.Step();
-        }
-
-        // to the end of the fade between two menus (~12 frames), then a frame for the new menu to read the pads at rest
-        static void Settle(engineMain game)
-        {
-            StepUntil(game, () => !game.menuFadeAnimation, 60);
-            game.Step();
-        }
-
         static void Hold(engineMain game, Buttons button, int frames)
         {
             GamePad.SetState(PlayerIndex.One, new GamePadState(Vector2.Zero, Vector2.Zero, 0, 0, button));
             Frames(game, frames);
             GamePad.SetState(PlayerIndex.One, AtRest);
-        }
-
-        // the menu chosen from the main menu after moving down the given items
-        static void Choose(engineMain game, int downs, PlayerIndex pad = PlayerIndex.One)
-        {
-            for (int i = 0; i < downs; i++)
-                Press(game, pad, Buttons.DPadDown);
-            Press(game, pad, Buttons.A);
-            Settle(game);
-        }
-
-        // a new run on its title screen, skipped with A
-        static engineMain MainMenu()
-        {
-            engineMain game = Start();
-            StepUntil(game, () => game.currentMenu == Menu.TITLE_SCREEN && !game.menuFadeAnimation);
-            Press(game, Buttons.A);
-            Settle(game);
-            Assert.Equal(Menu.MAIN_MENU, game.currentMenu);
-            return game;
-        }
-
-        static engineMain TableSelect(bool secondPadJoins = false)
-        {
-            engineMain game = MainMenu();
-            Choose(game, 0);
-            if (secondPadJoins)
-                Press(game, PlayerIndex.Two, Buttons.A);
-            Choose(game, 0);
-            Assert.Equal(Menu.TABLE_SELECT_MENU, game.currentMenu);
-            return game;
         }
 
         // ------------------------------------------------------------ 1. start
