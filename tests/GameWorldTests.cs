@@ -293,7 +293,8 @@ namespace SpacePong.Tests
             Assert.Equal(0, world.players[0].player.score);
             Assert.Equal(GAME_WORLD.startJackpot, world.ingameScreenGui.totalJackpot);
             Assert.True(System.Math.Abs(world.balls[0].position.X) < 20);
-            Assert.Single(world.explosions);
+            BoundingBox emitArea = Assert.Single(world.explosions).emitter.trasformedEmitArea;
+            Assert.True(Vector3.Distance(new Vector3(-200, BallY, 100), (emitArea.Min + emitArea.Max) / 2) < 0.01f);
             Assert.True(world.gameAudio.blow.IsPlaying);
         }
 
