@@ -427,11 +427,7 @@ namespace XNA_SIMPLE_ENGINE
             if (ballsCount == maxBalls)
                 return;
 
-            balls[ballsCount].Initialize();
-            balls[ballsCount].position = position;
-            balls[ballsCount].velocity = velocity;
-            balls[ballsCount].collisionSphere.Center = position;
-            balls[ballsCount].surroundingArea.Center = position;
+            PlaceBall(ballsCount, ref position, velocity);
             balls[ballsCount].BuildWorldMatrix();
             for (int i = 0; i < ballTrails[ballsCount].positions.Length; i++)
             {
@@ -442,6 +438,18 @@ namespace XNA_SIMPLE_ENGINE
             ballTrails[ballsCount].particleToSpawn = 0;
             starDropElapsed[ballsCount] = 0;
             ballsCount++;
+        }
+
+        /// <summary>
+        /// a new ball (goals and hits forgotten) at the position, with the velocity
+        /// </summary>
+        private void PlaceBall(int ballIndex, ref Vector3 position, Vector3 velocity)
+        {
+            balls[ballIndex].Initialize();
+            balls[ballIndex].position = position;
+            balls[ballIndex].velocity = velocity;
+            balls[ballIndex].collisionSphere.Center = position;
+            balls[ballIndex].surroundingArea.Center = position;
         }
 
         private void RemoveBall(int ballIndex)
@@ -462,17 +470,12 @@ namespace XNA_SIMPLE_ENGINE
         /// </summary>
         private void ServeBall(int ballIndex)
         {
-            Vector3 position = ballSpawnPosition;
             float direction = random.Next(2) == 0 ? -1 : 1;
             Vector3 velocity = new Vector3(direction * 25.0f, 0, ((float)random.NextDouble() - 0.5f) * 20.0f);
             int lastGoals = balls[ballIndex].goalsCount;
 
-            balls[ballIndex].Initialize();
+            PlaceBall(ballIndex, ref ballSpawnPosition, velocity);
             balls[ballIndex].goalsCount = lastGoals;
-            balls[ballIndex].position = position;
-            balls[ballIndex].velocity = velocity;
-            balls[ballIndex].collisionSphere.Center = position;
-            balls[ballIndex].surroundingArea.Center = position;
         }
 
         public void Update(float deltaTime, ref KeyboardState keyboardState)
@@ -527,12 +530,8 @@ namespace XNA_SIMPLE_ENGINE
 
         private void UpdateIntro(float deltaTime)
         {
+            // the players wait at their spawn points, placed by ResetMatch
             guiElapsedTime += deltaTime;
-            for (int i = 0; i < players.Length; i++)
-            {
-                players[i].player.BuildWorldMatrix();
-                players[i].player.TrasformCollisionSpheres();
-            }
             if (guiElapsedTime >= introDuration)
                 StartPlaying();
         }
