@@ -1,10 +1,8 @@
 // Stand-in for XNA Framework 3.1 (Microsoft.Xna.Framework.Audio: the XACT engine, banks, cues, categories, 3D emitter
 // and listener): not the real framework, written for this game's calls. No sound is made: a cue is playing from Play until Stop.
-using System.Collections.Generic;
-
 namespace Microsoft.Xna.Framework.Audio
 {
-    public enum AudioStopOptions { AsAuthored, Immediate }
+    public enum AudioStopOptions { Immediate }
 
     public class AudioEmitter
     {
@@ -18,19 +16,14 @@ namespace Microsoft.Xna.Framework.Audio
 
     public struct AudioCategory
     {
-        public string Name;
-        public float Volume;
-
-        public void SetVolume(float volume) { Volume = volume; }
+        public void SetVolume(float volume) { }
     }
 
     public class AudioEngine
     {
-        public string SettingsFile;
+        public AudioEngine(string settingsFile) { }
 
-        public AudioEngine(string settingsFile) { SettingsFile = settingsFile; }
-
-        public AudioCategory GetCategory(string name) { return new AudioCategory { Name = name, Volume = 1.0f }; }
+        public AudioCategory GetCategory(string name) { return new AudioCategory(); }
         public void Dispose() { }
     }
 
@@ -44,24 +37,19 @@ namespace Microsoft.Xna.Framework.Audio
     {
         public SoundBank(AudioEngine audioEngine, string filename) { }
 
-        public Cue GetCue(string name) { return new Cue(name); }
+        public Cue GetCue(string name) { return new Cue(); }
         public void Dispose() { }
     }
 
     public class Cue
     {
-        public string Name;
         public bool IsPlaying;
-        public Dictionary<string, float> Variables = new Dictionary<string, float>();
-
-        public Cue(string name) { Name = name; }
 
         public bool IsStopped { get { return !IsPlaying; } }
 
         public void Play() { IsPlaying = true; }
         public void Stop(AudioStopOptions options) { IsPlaying = false; }
-        public void SetVariable(string name, float value) { Variables[name] = value; }
+        public void SetVariable(string name, float value) { }
         public void Apply3D(AudioListener listener, AudioEmitter emitter) { }
-        public void Dispose() { }
     }
 }

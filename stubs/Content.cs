@@ -18,12 +18,10 @@ namespace Microsoft.Xna.Framework.Content
 
     public class ContentManager : IDisposable
     {
-        public IServiceProvider ServiceProvider;
         public string RootDirectory = "";
         Dictionary<string, object> loaded = new Dictionary<string, object>();
 
-        public ContentManager(IServiceProvider serviceProvider) { ServiceProvider = serviceProvider; }
-        public ContentManager(IServiceProvider serviceProvider, string rootDirectory) : this(serviceProvider) { RootDirectory = rootDirectory; }
+        public ContentManager(IServiceProvider serviceProvider) { }
 
         public T Load<T>(string assetName)
         {
@@ -38,13 +36,13 @@ namespace Microsoft.Xna.Framework.Content
                 string file = FindDataFile(path);
                 if (file == null)
                     throw new ContentLoadException("no data file for asset " + assetName + " (" + path + ")");
-                using (ContentReader input = new ContentReader(this, File.ReadAllLines(file), assetName))
+                using (ContentReader input = new ContentReader(File.ReadAllLines(file), assetName))
                     asset = reader.Read(input, null);
             }
             else if (typeof(T) == typeof(Texture2D))
                 asset = new Texture2D(null, 256, 256);
             else if (typeof(T) == typeof(TextureCube))
-                asset = new TextureCube { Width = 256, Height = 256, Size = 256 };
+                asset = new TextureCube { Width = 256, Height = 256 };
             else if (typeof(T) == typeof(SpriteFont))
                 asset = new SpriteFont();
             else if (typeof(T) == typeof(Model))
@@ -75,10 +73,6 @@ namespace Microsoft.Xna.Framework.Content
 
     public abstract class ContentTypeReader
     {
-        public Type TargetType;
-
-        protected ContentTypeReader(Type targetType) { TargetType = targetType; }
-
         protected internal abstract object Read(ContentReader input, object existingInstance);
 
         /// <summary>Finds the reader of a type among the loaded assemblies.</summary>
@@ -104,8 +98,6 @@ namespace Microsoft.Xna.Framework.Content
 
     public abstract class ContentTypeReader<T> : ContentTypeReader
     {
-        protected ContentTypeReader() : base(typeof(T)) { }
-
         protected internal override object Read(ContentReader input, object existingInstance)
         {
             return Read(input, existingInstance == null ? default(T) : (T)existingInstance);
@@ -117,14 +109,12 @@ namespace Microsoft.Xna.Framework.Content
     /// <summary>Reads an asset's text data file: one value a line, in the reader's order; '#' starts a comment.</summary>
     public class ContentReader : IDisposable
     {
-        public ContentManager ContentManager;
         public string AssetName;
         List<string> values = new List<string>();
         int next;
 
-        public ContentReader(ContentManager contentManager, string[] lines, string assetName)
+        public ContentReader(string[] lines, string assetName)
         {
-            ContentManager = contentManager;
             AssetName = assetName;
             foreach (string line in lines)
             {

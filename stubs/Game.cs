@@ -19,15 +19,12 @@ namespace Microsoft.Xna.Framework
 
     public class GameServiceContainer : IServiceProvider
     {
-        Dictionary<Type, object> services = new Dictionary<Type, object>();
-        public void AddService(Type type, object provider) { services[type] = provider; }
-        public object GetService(Type type) { object s; services.TryGetValue(type, out s); return s; }
+        public object GetService(Type type) { return null; }
     }
 
     public class GameComponent
     {
-        public Game Game;
-        public GameComponent(Game game) { Game = game; }
+        public GameComponent(Game game) { }
         public virtual void Initialize() { }
         public virtual void Update(GameTime gameTime) { }
     }

@@ -45,7 +45,6 @@ namespace Microsoft.Xna.Framework.Input
         public GamePadDPad DPad;
         public GamePadThumbSticks ThumbSticks;
         public GamePadTriggers Triggers;
-        public bool IsConnected;
 
         public GamePadState(Vector2 leftThumbStick, Vector2 rightThumbStick, float leftTrigger, float rightTrigger, params Buttons[] buttons)
         {
@@ -66,7 +65,6 @@ namespace Microsoft.Xna.Framework.Input
             };
             ThumbSticks = new GamePadThumbSticks { Left = leftThumbStick, Right = rightThumbStick };
             Triggers = new GamePadTriggers { Left = leftTrigger, Right = rightTrigger };
-            IsConnected = true;
         }
 
         static ButtonState Pressed(Buttons all, Buttons button)

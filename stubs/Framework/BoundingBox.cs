@@ -42,20 +42,6 @@ namespace Microsoft.Xna.Framework
             return new BoundingBox(min, max);
         }
 
-        /// <summary>True when the boxes overlap or touch.</summary>
-        public bool Intersects(BoundingBox box)
-        {
-            return Min.X <= box.Max.X && Max.X >= box.Min.X
-                && Min.Y <= box.Max.Y && Max.Y >= box.Min.Y
-                && Min.Z <= box.Max.Z && Max.Z >= box.Min.Z;
-        }
-
-        /// <summary>True when the sphere overlaps or touches the box.</summary>
-        public bool Intersects(BoundingSphere sphere)
-        {
-            return sphere.Intersects(this);
-        }
-
         public static bool operator ==(BoundingBox a, BoundingBox b) { return a.Min == b.Min && a.Max == b.Max; }
         public static bool operator !=(BoundingBox a, BoundingBox b) { return !(a == b); }
 

@@ -1,11 +1,10 @@
 // Stand-in for XNA Framework 3.1 (Microsoft.Xna.Framework.BoundingSphere): not the real framework, written for this game's calls.
 using System;
-using System.Globalization;
 
 namespace Microsoft.Xna.Framework
 {
     [Serializable]
-    public struct BoundingSphere : IEquatable<BoundingSphere>
+    public struct BoundingSphere
     {
         public Vector3 Center;
         public float Radius;
@@ -14,15 +13,6 @@ namespace Microsoft.Xna.Framework
         {
             Center = center;
             Radius = radius;
-        }
-
-        /// <summary>True when the spheres overlap or touch.</summary>
-        public bool Intersects(BoundingSphere sphere)
-        {
-            float distanceSquared;
-            Vector3.DistanceSquared(ref Center, ref sphere.Center, out distanceSquared);
-            float radii = Radius + sphere.Radius;
-            return distanceSquared <= radii * radii;
         }
 
         /// <summary>True when the sphere overlaps or touches the box: the box point nearest the centre is within the radius.</summary>
@@ -60,18 +50,6 @@ namespace Microsoft.Xna.Framework
         {
             // computed before writing: result may be the same variable as original or additional
             result = CreateMerged(original, additional);
-        }
-
-        public static bool operator ==(BoundingSphere a, BoundingSphere b) { return a.Center == b.Center && a.Radius == b.Radius; }
-        public static bool operator !=(BoundingSphere a, BoundingSphere b) { return !(a == b); }
-
-        public bool Equals(BoundingSphere other) { return this == other; }
-        public override bool Equals(object obj) { return obj is BoundingSphere && this == (BoundingSphere)obj; }
-        public override int GetHashCode() { return HashCode.Combine(Center, Radius); }
-
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.CurrentCulture, "{{Center:{0} Radius:{1}}}", Center, Radius);
         }
     }
 }

@@ -28,12 +28,6 @@ namespace Microsoft.Xna.Framework
             A = ClampByte(a);
         }
 
-        /// <summary>Components 0..1 (values outside are clamped); alpha 1.</summary>
-        public Color(float r, float g, float b)
-            : this(r, g, b, 1f)
-        {
-        }
-
         /// <summary>Components 0..1 (values outside are clamped).</summary>
         public Color(float r, float g, float b, float a)
         {
@@ -41,11 +35,6 @@ namespace Microsoft.Xna.Framework
             G = FromUnit(g);
             B = FromUnit(b);
             A = FromUnit(a);
-        }
-
-        public Color(Vector3 vector)
-            : this(vector.X, vector.Y, vector.Z, 1f)
-        {
         }
 
         public Color(Vector4 vector)
@@ -63,11 +52,6 @@ namespace Microsoft.Xna.Framework
             if (float.IsNaN(value) || value <= 0f) return 0;
             if (value >= 1f) return 255;
             return (byte)Math.Round(value * 255f);
-        }
-
-        public Vector3 ToVector3()
-        {
-            return new Vector3(R / 255f, G / 255f, B / 255f);
         }
 
         public Vector4 ToVector4()

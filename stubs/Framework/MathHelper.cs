@@ -8,22 +8,16 @@ namespace Microsoft.Xna.Framework
         public const float Pi = (float)Math.PI;
         public const float TwoPi = (float)(Math.PI * 2.0);
         public const float PiOver2 = (float)(Math.PI / 2.0);
-        public const float PiOver4 = (float)(Math.PI / 4.0);
 
         public static float ToRadians(float degrees)
         {
             return (float)(degrees * (Math.PI / 180.0));
         }
 
-        public static float ToDegrees(float radians)
-        {
-            return (float)(radians * (180.0 / Math.PI));
-        }
-
         public static float Lerp(float value1, float value2, float amount)
         {
-            // exact at both ends: amount 1 gives value2 itself
-            return value1 * (1 - amount) + value2 * amount;
+            // as XNA computes it: at amount 1 the result can differ from value2 by rounding
+            return value1 + (value2 - value1) * amount;
         }
 
         public static float Clamp(float value, float min, float max)
@@ -36,16 +30,6 @@ namespace Microsoft.Xna.Framework
         public static float Distance(float value1, float value2)
         {
             return Math.Abs(value1 - value2);
-        }
-
-        public static float Min(float value1, float value2)
-        {
-            return value1 < value2 ? value1 : value2;
-        }
-
-        public static float Max(float value1, float value2)
-        {
-            return value1 > value2 ? value1 : value2;
         }
     }
 }

@@ -4,7 +4,7 @@ using System.Globalization;
 
 namespace Microsoft.Xna.Framework
 {
-    /// <summary>An integer rectangle: X, Y is the top-left corner, Right and Bottom are exclusive.</summary>
+    /// <summary>An integer rectangle: X, Y is the top-left corner.</summary>
     [Serializable]
     public struct Rectangle : IEquatable<Rectangle>
     {
@@ -19,24 +19,6 @@ namespace Microsoft.Xna.Framework
             Y = y;
             Width = width;
             Height = height;
-        }
-
-        public static Rectangle Empty { get { return new Rectangle(0, 0, 0, 0); } }
-
-        public int Left { get { return X; } }
-        public int Right { get { return X + Width; } }
-        public int Top { get { return Y; } }
-        public int Bottom { get { return Y + Height; } }
-
-        public bool Contains(int x, int y)
-        {
-            return x >= X && x < X + Width && y >= Y && y < Y + Height;
-        }
-
-        public bool Intersects(Rectangle value)
-        {
-            return value.X < X + Width && X < value.X + value.Width
-                && value.Y < Y + Height && Y < value.Y + value.Height;
         }
 
         public static bool operator ==(Rectangle a, Rectangle b)

@@ -1,6 +1,6 @@
 // Stand-in for XNA Framework 3.1 (Microsoft.Xna.Framework.Graphics.Effect and its parameters and techniques):
 // not the real framework, written for this game's calls. An effect has no shader: it answers every parameter,
-// semantic and technique it is asked for, and its parameters keep the values they are set to.
+// semantic and technique it is asked for; setting a parameter's value changes nothing.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -10,18 +10,17 @@ namespace Microsoft.Xna.Framework.Graphics
     {
         public string Name;
         public string Semantic;
-        public object Value;
 
-        public void SetValue(bool value) { Value = value; }
-        public void SetValue(int value) { Value = value; }
-        public void SetValue(float value) { Value = value; }
-        public void SetValue(float[] value) { Value = value; }
-        public void SetValue(Vector2 value) { Value = value; }
-        public void SetValue(Vector3 value) { Value = value; }
-        public void SetValue(Vector3[] value) { Value = value; }
-        public void SetValue(Vector4 value) { Value = value; }
-        public void SetValue(Matrix value) { Value = value; }
-        public void SetValue(Texture value) { Value = value; }
+        public void SetValue(bool value) { }
+        public void SetValue(int value) { }
+        public void SetValue(float value) { }
+        public void SetValue(float[] value) { }
+        public void SetValue(Vector2 value) { }
+        public void SetValue(Vector3 value) { }
+        public void SetValue(Vector3[] value) { }
+        public void SetValue(Vector4 value) { }
+        public void SetValue(Matrix value) { }
+        public void SetValue(Texture value) { }
     }
 
     public class EffectParameterCollection : IEnumerable<EffectParameter>

@@ -148,17 +148,13 @@ namespace Microsoft.Xna.Framework.Graphics
         }
     }
 
-    public class TextureCube : Texture
-    {
-        public int Size;
-    }
+    public class TextureCube : Texture { }
 
     public class RenderTarget
     {
         static int created;
         /// <summary>Counts the render targets in the order they were created (the label of their screen texts).</summary>
         public int CreationNumber = ++created;
-        public int Width, Height;
         public MultiSampleType MultiSampleType;
         public int MultiSampleQuality;
     }
@@ -172,8 +168,6 @@ namespace Microsoft.Xna.Framework.Graphics
 
         public RenderTarget2D(GraphicsDevice graphicsDevice, int width, int height, int numberLevels, SurfaceFormat format, MultiSampleType multiSampleType, int multiSampleQuality)
         {
-            Width = width;
-            Height = height;
             MultiSampleType = multiSampleType;
             MultiSampleQuality = multiSampleQuality;
             texture = new Texture2D(graphicsDevice, width, height);
@@ -188,8 +182,7 @@ namespace Microsoft.Xna.Framework.Graphics
 
         public RenderTargetCube(GraphicsDevice graphicsDevice, int size, int numberLevels, SurfaceFormat format)
         {
-            Width = Height = size;
-            texture = new TextureCube { Width = size, Height = size, Size = size };
+            texture = new TextureCube { Width = size, Height = size };
         }
 
         public TextureCube GetTexture() { return texture; }
@@ -197,18 +190,10 @@ namespace Microsoft.Xna.Framework.Graphics
 
     public class DepthStencilBuffer
     {
-        public int Width, Height;
-        public DepthFormat Format;
-
         public DepthStencilBuffer(GraphicsDevice graphicsDevice, int width, int height, DepthFormat format)
             : this(graphicsDevice, width, height, format, MultiSampleType.None, 0) { }
 
-        public DepthStencilBuffer(GraphicsDevice graphicsDevice, int width, int height, DepthFormat format, MultiSampleType multiSampleType, int multiSampleQuality)
-        {
-            Width = width;
-            Height = height;
-            Format = format;
-        }
+        public DepthStencilBuffer(GraphicsDevice graphicsDevice, int width, int height, DepthFormat format, MultiSampleType multiSampleType, int multiSampleQuality) { }
     }
 
     public enum VertexElementFormat { Single, Vector2, Vector3, Color }
@@ -217,26 +202,12 @@ namespace Microsoft.Xna.Framework.Graphics
 
     public struct VertexElement
     {
-        public int Stream, Offset, UsageIndex;
-        public VertexElementFormat VertexElementFormat;
-        public VertexElementMethod VertexElementMethod;
-        public VertexElementUsage VertexElementUsage;
-
-        public VertexElement(int stream, int offset, VertexElementFormat elementFormat, VertexElementMethod elementMethod, VertexElementUsage elementUsage, int usageIndex)
-        {
-            Stream = stream;
-            Offset = offset;
-            VertexElementFormat = elementFormat;
-            VertexElementMethod = elementMethod;
-            VertexElementUsage = elementUsage;
-            UsageIndex = usageIndex;
-        }
+        public VertexElement(int stream, int offset, VertexElementFormat elementFormat, VertexElementMethod elementMethod, VertexElementUsage elementUsage, int usageIndex) { }
     }
 
     public class VertexDeclaration
     {
-        public VertexElement[] Elements;
-        public VertexDeclaration(GraphicsDevice graphicsDevice, VertexElement[] elements) { Elements = elements; }
+        public VertexDeclaration(GraphicsDevice graphicsDevice, VertexElement[] elements) { }
     }
 
     public struct VertexPositionTexture
@@ -259,9 +230,8 @@ namespace Microsoft.Xna.Framework.Graphics
     public class VertexBuffer
     {
         Array data;
-        public int SizeInBytes;
 
-        public VertexBuffer(GraphicsDevice graphicsDevice, int sizeInBytes, BufferUsage usage) { SizeInBytes = sizeInBytes; }
+        public VertexBuffer(GraphicsDevice graphicsDevice, int sizeInBytes, BufferUsage usage) { }
 
         public void SetData<T>(T[] data) where T : struct { this.data = (T[])data.Clone(); }
 
