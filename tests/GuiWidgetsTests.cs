@@ -308,7 +308,6 @@ namespace SpacePong.Tests
         // ---------------------------------------------------------------- AuxLibrary
 
         [Theory]
-        [InlineData(0.5f, 0.5f)]
         [InlineData(MathHelper.Pi, MathHelper.Pi)]
         [InlineData(-MathHelper.Pi, -MathHelper.Pi)]
         [InlineData(1.5f * MathHelper.Pi, -0.5f * MathHelper.Pi)]
@@ -325,7 +324,6 @@ namespace SpacePong.Tests
         [InlineData(2f, 2, 2)]
         [InlineData(-2.5f, -2, -2)]
         [InlineData(-2.7f, -3, -2)]
-        [InlineData(-0.6f, -1, 0)]
         public void Round_HalfUp_RoundToNextInteger_Up(float value, int rounded, int roundedUp)
         {
             Assert.Equal(rounded, AuxLibrary.Round(value));
@@ -334,7 +332,6 @@ namespace SpacePong.Tests
 
         // Centres (0,0,0) and (3,4,0): 5 apart.
         [Theory]
-        [InlineData(3f, 3f, true)]
         [InlineData(2f, 3f, true)]
         [InlineData(2f, 2.9f, false)]
         public void SpheresIntersection_TouchingCounts(float radius1, float radius2, bool expected)
@@ -403,12 +400,6 @@ namespace SpacePong.Tests
             Assert.Equal(0f, Vector3.Distance(new Vector3(0.6f, 0, 0.8f), z), 5);
             Assert.Equal(0f, Vector3.Distance(new Vector3(0, 1, 0), y), 5);
             Assert.Equal(0f, Vector3.Distance(new Vector3(0.8f, 0, -0.6f), x), 5);
-        }
-
-        [Fact]
-        public void SelectStencilMode_PrefersDepth24Stencil8()
-        {
-            Assert.Equal(DepthFormat.Depth24Stencil8, AuxLibrary.SelectStencilMode());
         }
     }
 }

@@ -59,10 +59,10 @@ namespace SpacePong.Tests
 
         // One breakable mover going from (0 0 0) to (10 0 0) at speed 1, sending DISABLE when destroyed; its statuses:
         // BoxModel/BoxMaterial for 51..100 life points, BoxModel/CrackedMaterial for 1..50, QuadModel/BrokenMaterial for 0 or less.
-        static string Mover(bool looping)
+        static string Mover(bool looping, string from = "0 0 0", string to = "10 0 0")
         {
             return Lines("1", "3", "2", "true", looping ? "true" : "false", "true", "true", "100", "1", "1 1 1", "0", "0", "0",
-                "2", "0 0 0", "1", "10 0 0", "1",
+                "2", from, "1", to, "1",
                 "3", "3", "2", "51", "100", "3", "3", "1", "50", "2", "4", "-1000", "0");
         }
 
@@ -145,6 +145,19 @@ namespace SpacePong.Tests
             Assert.Equal(new Vector3(10, 0, 0), mover.currentPosition);
             Run(map, 6);
             Assert.Equal(new Vector3(xAfterTwelveUpdates, 0, 0), mover.currentPosition);
+        }
+
+        // -365.63574 + (347.43375 - -365.63574) * 1 is 347.43372 in floats: the mover still takes the next position.
+        [Fact]
+        public void MoverGoesOnFromAPositionTheLerpMissesByRounding()
+        {
+            MAP map = LoadText(MapText("0", Mover(true, "-365.63574 0 0", "347.43375 0 0"), "0"));
+            MOVER mover = map.body.movers[0];
+
+            Run(map, 6);
+            Assert.Equal(new Vector3(347.43375F, 0, 0), mover.currentPosition);
+            Run(map, 6);
+            Assert.Equal(new Vector3(-365.63574F, 0, 0), mover.currentPosition);
         }
 
         [Theory]

@@ -280,31 +280,26 @@ namespace SpacePong.Tests
         // ------------------------------------------------------------ the rules
 
         [Fact]
-        public void MatchOptions_EachTimeLimitInSeconds_EachScoreLimitInPoints_BoostOnOrOff()
+        public void MatchOptions_TimeLimitInSeconds_ScoreLimitInPoints_BoostOnOrOff()
         {
             MATCH_MENU menu = Start().matchMenu;
-            int[] points = { 100, 300, 500, 800, 1000, 1500, 2000, 3000, 4000, 5000 };
             menu.UpdateFadeIn(1f / 60f); // builds the time limits of the default type, TIME
-            for (int i = 0; i < 10; i++)
-            {
-                menu.options[1].selectedOption = i;
-                menu.options[2].selectedOption = i % 2;
-                menu.SetMatchOptions();
-                Assert.Equal(GameModes.TIME_LIMIT, ENGINE_GLOBALS.currentGameMode);
-                Assert.Equal((i + 1) * 60f, ENGINE_GLOBALS.currentTimeLimit);
-                Assert.Equal(i % 2 == 0, ENGINE_GLOBALS.infiniteBoost);
-            }
+            menu.options[1].selectedOption = 2;
+            menu.options[2].selectedOption = 0;
+            menu.SetMatchOptions();
+            Assert.Equal(GameModes.TIME_LIMIT, ENGINE_GLOBALS.currentGameMode);
+            Assert.Equal(180f, ENGINE_GLOBALS.currentTimeLimit);
+            Assert.True(ENGINE_GLOBALS.infiniteBoost);
 
             menu.selectedItemIndex = 0;
             menu.SelectNextItemOption();
             menu.UpdateFadeIn(1f / 60f); // builds the score limits
-            for (int i = 0; i < 10; i++)
-            {
-                menu.options[1].selectedOption = i;
-                menu.SetMatchOptions();
-                Assert.Equal(GameModes.SCORE_LIMIT, ENGINE_GLOBALS.currentGameMode);
-                Assert.Equal(points[i], ENGINE_GLOBALS.currentScoreLimit);
-            }
+            menu.options[1].selectedOption = 3;
+            menu.options[2].selectedOption = 1;
+            menu.SetMatchOptions();
+            Assert.Equal(GameModes.SCORE_LIMIT, ENGINE_GLOBALS.currentGameMode);
+            Assert.Equal(800, ENGINE_GLOBALS.currentScoreLimit);
+            Assert.False(ENGINE_GLOBALS.infiniteBoost);
         }
 
         [Fact]

@@ -13,17 +13,16 @@ namespace Microsoft.Xna.Framework.Graphics
 
     public class SpriteFont
     {
-        public const float CharacterWidth = 20.0f;
         public int LineSpacing = 40;
 
-        /// <summary>The size of a text: the longest line's characters by the number of lines.</summary>
+        /// <summary>The size of a text: the longest line's characters, 20 wide each, by the number of lines.</summary>
         public Vector2 MeasureString(string text)
         {
             string[] lines = text.Split('\n');
             int longest = 0;
             foreach (string line in lines)
                 longest = Math.Max(longest, line.TrimEnd('\r').Length);
-            return new Vector2(longest * CharacterWidth, lines.Length * LineSpacing);
+            return new Vector2(longest * 20.0f, lines.Length * LineSpacing);
         }
     }
 

@@ -38,7 +38,11 @@ namespace GAME_MAP
         //a directional light looks along its direction, any other light looks at the origin of the map
         public void BuildMatrices()
         {
-            Vector3 target = directional ? position + direction : Vector3.Zero;
+            Vector3 target;
+            if (directional)
+            { target = position + direction; }
+            else
+            { target = Vector3.Zero; }
             Vector3 lookDirection = Vector3.Normalize(target - position);
 
             //the up vector must not be parallel to the look direction

@@ -176,6 +176,8 @@ namespace GAME_MAP
                 if (currentPosition != nextPosition)
                 {
                     Vector3.Lerp(ref referencePosition, ref nextPosition, percent, out currentPosition);
+                    if (percent == 1.0F)
+                    { currentPosition = nextPosition; }
                     percent += currentTransitionSpeed * timeDelta;
                     if (percent > 1.0F)
                     { percent = 1.0F;}

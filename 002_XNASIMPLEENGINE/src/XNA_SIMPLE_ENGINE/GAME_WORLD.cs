@@ -470,7 +470,11 @@ namespace XNA_SIMPLE_ENGINE
         /// </summary>
         private void ServeBall(int ballIndex)
         {
-            float direction = random.Next(2) == 0 ? -1 : 1;
+            float direction;
+            if (random.Next(2) == 0)
+                direction = -1;
+            else
+                direction = 1;
             Vector3 velocity = new Vector3(direction * 25.0f, 0, ((float)random.NextDouble() - 0.5f) * 20.0f);
             int lastGoals = balls[ballIndex].goalsCount;
 
@@ -581,7 +585,12 @@ namespace XNA_SIMPLE_ENGINE
                 }
                 // with equal scores the next goal decides
                 if (timer.TimeIsUp() && players[0].player.score != players[1].player.score)
-                    EndMatch(players[0].player.score > players[1].player.score ? 0 : 1);
+                {
+                    if (players[0].player.score > players[1].player.score)
+                        EndMatch(0);
+                    else
+                        EndMatch(1);
+                }
             }
             else
             {
@@ -605,8 +614,17 @@ namespace XNA_SIMPLE_ENGINE
                 player.Update(ref deltaTime, ref keyboardState, ref oldKeyboardState, ref oldPadStates[i], ref currentPadStates[i], ref camera);
 
                 // every player stays in his own half of the playing field
-                float minX = player.leftSide ? playingField.Min.X + 50 : 40;
-                float maxX = player.leftSide ? -40 : playingField.Max.X - 50;
+                float minX, maxX;
+                if (player.leftSide)
+                {
+                    minX = playingField.Min.X + 50;
+                    maxX = -40;
+                }
+                else
+                {
+                    minX = 40;
+                    maxX = playingField.Max.X - 50;
+                }
                 if (player.position.X < minX || player.position.X > maxX)
                 {
                     player.position.X = MathHelper.Clamp(player.position.X, minX, maxX);
@@ -643,14 +661,22 @@ namespace XNA_SIMPLE_ENGINE
             }
 
             // the ball to follow: the first coming towards this player, else the nearest
-            float direction = player.leftSide ? -1 : 1;
+            float direction;
+            if (player.leftSide)
+                direction = -1;
+            else
+                direction = 1;
             int target = -1;
             float bestTime = float.MaxValue;
             for (int i = 0; i < ballsCount; i++)
             {
                 float speedX = balls[i].velocity.X * direction * ballSubSteps;
                 float distanceX = (player.position.X - balls[i].position.X) * direction;
-                float time = speedX > 0 ? distanceX / speedX : float.MaxValue / 2 + Math.Abs(distanceX);
+                float time;
+                if (speedX > 0)
+                    time = distanceX / speedX;
+                else
+                    time = float.MaxValue / 2 + Math.Abs(distanceX);
                 if (time >= 0 && time < bestTime)
                 {
                     bestTime = time;
@@ -675,7 +701,10 @@ namespace XNA_SIMPLE_ENGINE
                 float folded = (predictedZ - minZ) % (2 * width);
                 if (folded < 0)
                     folded += 2 * width;
-                predictedZ = minZ + (folded > width ? 2 * width - folded : folded);
+                if (folded > width)
+                    predictedZ = minZ + 2 * width - folded;
+                else
+                    predictedZ = minZ + folded;
 
                 cpuTargetZ[playerIndex] = predictedZ + ((float)random.NextDouble() * 2 - 1) * aimError;
             }
@@ -720,7 +749,10 @@ namespace XNA_SIMPLE_ENGINE
             for (int b = 0; b < ballsCount; b++)
             {
                 // the ten seconds rule
-                balls[b].currentSide = balls[b].position.X < 0 ? Side.LEFT : Side.RIGHT;
+                if (balls[b].position.X < 0)
+                    balls[b].currentSide = Side.LEFT;
+                else
+                    balls[b].currentSide = Side.RIGHT;
                 if (balls[b].currentSide != balls[b].oldSide)
                 {
                     balls[b].sideTime = 0;
@@ -799,7 +831,11 @@ namespace XNA_SIMPLE_ENGINE
                     continue;
 
                 BoundingSphere sphere = player.collisionSpheres[touched];
-                float towardsOpponent = player.leftSide ? 1 : -1;
+                float towardsOpponent;
+                if (player.leftSide)
+                    towardsOpponent = 1;
+                else
+                    towardsOpponent = -1;
                 Vector3 normal = balls[b].position - sphere.Center;
                 normal.Y = 0;
                 if (normal.LengthSquared() < 0.0001f)
@@ -849,9 +885,16 @@ namespace XNA_SIMPLE_ENGINE
 
             if (balls[b].position.Z - radius < playingField.Min.Z || balls[b].position.Z + radius > playingField.Max.Z)
             {
-                bool minSide = balls[b].position.Z - radius < playingField.Min.Z;
-                balls[b].position.Z = minSide ? playingField.Min.Z + radius : playingField.Max.Z - radius;
-                balls[b].velocity.Z = minSide ? Math.Abs(balls[b].velocity.Z) : -Math.Abs(balls[b].velocity.Z);
+                if (balls[b].position.Z - radius < playingField.Min.Z)
+                {
+                    balls[b].position.Z = playingField.Min.Z + radius;
+                    balls[b].velocity.Z = Math.Abs(balls[b].velocity.Z);
+                }
+                else
+                {
+                    balls[b].position.Z = playingField.Max.Z - radius;
+                    balls[b].velocity.Z = -Math.Abs(balls[b].velocity.Z);
+                }
                 balls[b].bumperHit = true;
                 gameAudio.PlayBumperHit(ref balls[b].position, balls[b].velocity.Length());
             }
@@ -859,9 +902,19 @@ namespace XNA_SIMPLE_ENGINE
             if (balls[b].position.X - radius < playingField.Min.X || balls[b].position.X + radius > playingField.Max.X)
             {
                 // the wall behind the player 0 (left) or the player 1 (right)
-                int wallOwner = balls[b].position.X < 0 ? 0 : 1;
-                balls[b].position.X = wallOwner == 0 ? playingField.Min.X + radius : playingField.Max.X - radius;
-                balls[b].velocity.X = wallOwner == 0 ? Math.Abs(balls[b].velocity.X) : -Math.Abs(balls[b].velocity.X);
+                int wallOwner;
+                if (balls[b].position.X < 0)
+                {
+                    wallOwner = 0;
+                    balls[b].position.X = playingField.Min.X + radius;
+                    balls[b].velocity.X = Math.Abs(balls[b].velocity.X);
+                }
+                else
+                {
+                    wallOwner = 1;
+                    balls[b].position.X = playingField.Max.X - radius;
+                    balls[b].velocity.X = -Math.Abs(balls[b].velocity.X);
+                }
 
                 int attacker = balls[b].lastHitPlayerIndex;
                 if (attacker > -1 && attacker != wallOwner)
@@ -906,8 +959,19 @@ namespace XNA_SIMPLE_ENGINE
             Vector3 position = balls[b].position;
             gameAudio.PlayGoal(ref position);
             shockwaves.Add(new SHOCKWAVE(ref position));
+            ShakeForLoser(loser);
+        }
+
+        /// <summary>
+        /// the camera shakes and the loser's pad vibrates, if he is human and wants it
+        /// </summary>
+        private void ShakeForLoser(int loser)
+        {
             camera.Shake(-20, 20, 0.05f);
-            vibratingPad = (!ENGINE_GLOBALS.playerIsCpu[loser] && ENGINE_GLOBALS.padVibrationActive[loser]) ? (PlayerIndex?)ENGINE_GLOBALS.playerIndex[loser] : null;
+            if (!ENGINE_GLOBALS.playerIsCpu[loser] && ENGINE_GLOBALS.padVibrationActive[loser])
+                vibratingPad = ENGINE_GLOBALS.playerIndex[loser];
+            else
+                vibratingPad = null;
         }
 
         /// <summary>
@@ -915,7 +979,11 @@ namespace XNA_SIMPLE_ENGINE
         /// </summary>
         private void BlowBall(int b)
         {
-            int owner = balls[b].currentSide == Side.LEFT ? 0 : 1;
+            int owner;
+            if (balls[b].currentSide == Side.LEFT)
+                owner = 0;
+            else
+                owner = 1;
             int grabber = 1 - owner;
             players[grabber].player.score += ingameScreenGui.totalJackpot;
             ingameScreenGui.totalJackpot = startJackpot;
@@ -924,7 +992,7 @@ namespace XNA_SIMPLE_ENGINE
             AddExplosion(ref position);
             shockwaves.Add(new SHOCKWAVE(ref position));
             gameAudio.PlayBlow(ref position);
-            camera.Shake(-20, 20, 0.05f);
+            ShakeForLoser(owner);
 
             ServeBall(b);
         }
@@ -949,12 +1017,21 @@ namespace XNA_SIMPLE_ENGINE
                     Vector3 half = (bumper.worldBox.Max - bumper.worldBox.Min) / 2;
                     Vector3 offset = balls[b].position - center;
                     if (half.X - Math.Abs(offset.X) < half.Z - Math.Abs(offset.Z))
-                        normal = new Vector3(Math.Sign(offset.X) == 0 ? 1 : Math.Sign(offset.X), 0, 0);
+                    {
+                        if (offset.X < 0)
+                            normal = new Vector3(-1, 0, 0);
+                        else
+                            normal = new Vector3(1, 0, 0);
+                        closest = new Vector3(center.X + normal.X * half.X, center.Y, balls[b].position.Z);
+                    }
                     else
-                        normal = new Vector3(0, 0, Math.Sign(offset.Z) == 0 ? 1 : Math.Sign(offset.Z));
-                    closest = center + new Vector3(normal.X * half.X, 0, normal.Z * half.Z);
-                    closest.X = normal.X == 0 ? balls[b].position.X : closest.X;
-                    closest.Z = normal.Z == 0 ? balls[b].position.Z : closest.Z;
+                    {
+                        if (offset.Z < 0)
+                            normal = new Vector3(0, 0, -1);
+                        else
+                            normal = new Vector3(0, 0, 1);
+                        closest = new Vector3(balls[b].position.X, center.Y, center.Z + normal.Z * half.Z);
+                    }
                 }
                 normal.Normalize();
 
@@ -1098,7 +1175,11 @@ namespace XNA_SIMPLE_ENGINE
                         Vector3 position = ballSpawnPosition;
                         position.X = bonus.position.X;
                         position.Z = bonus.position.Z;
-                        float direction = position.X < 0 ? 1 : -1;
+                        float direction;
+                        if (position.X < 0)
+                            direction = 1;
+                        else
+                            direction = -1;
                         AddBall(ref position, new Vector3(direction * 25.0f, 0, ((float)random.NextDouble() - 0.5f) * 30.0f));
                     }
                     bonus.Disappear();
@@ -1169,7 +1250,10 @@ namespace XNA_SIMPLE_ENGINE
                 for (int j = 0; j < players.Length; j++)
                     if (AUX_LIBRARY.AuxLibrary.SpheresIntersection(ref players[j].player.surroundingArea, ref mainMap.body.messengers[i].detectionSphere))
                         colliding = true;
-                mainMap.body.messengers[i].SetState(colliding ? MessengerState.SEND_MESSAGES : MessengerState.EMPTY);
+                if (colliding)
+                    mainMap.body.messengers[i].SetState(MessengerState.SEND_MESSAGES);
+                else
+                    mainMap.body.messengers[i].SetState(MessengerState.EMPTY);
             }
         }
         #endregion
@@ -1320,7 +1404,10 @@ namespace XNA_SIMPLE_ENGINE
             string name = playerNames[winnerIndex].ToUpperInvariant();
             ingameScreenGui.winnerName = new char[nameLength];
             for (int i = 0; i < nameLength; i++)
-                ingameScreenGui.winnerName[i] = (i < name.Length && validChars.IndexOf(name[i]) > -1) ? name[i] : ' ';
+                if (i < name.Length && validChars.IndexOf(name[i]) > -1)
+                    ingameScreenGui.winnerName[i] = name[i];
+                else
+                    ingameScreenGui.winnerName[i] = ' ';
             ingameScreenGui.selectedLetterIndex = 0;
             ingameScreenGui.validCharIndex = validChars.IndexOf(ingameScreenGui.winnerName[0]);
         }
@@ -1333,14 +1420,22 @@ namespace XNA_SIMPLE_ENGINE
             int player = winnerIndex;
             if (Pressed(player, Buttons.DPadUp) || Pressed(player, Buttons.DPadDown))
             {
-                int step = Pressed(player, Buttons.DPadUp) ? 1 : validChars.Length - 1;
+                int step;
+                if (Pressed(player, Buttons.DPadUp))
+                    step = 1;
+                else
+                    step = validChars.Length - 1;
                 ingameScreenGui.validCharIndex = (ingameScreenGui.validCharIndex + step) % validChars.Length;
                 ingameScreenGui.winnerName[ingameScreenGui.selectedLetterIndex] = validChars[ingameScreenGui.validCharIndex];
                 gameAudio.PlayMenuHover();
             }
             else if (Pressed(player, Buttons.DPadRight) || Pressed(player, Buttons.DPadLeft))
             {
-                int step = Pressed(player, Buttons.DPadRight) ? 1 : -1;
+                int step;
+                if (Pressed(player, Buttons.DPadRight))
+                    step = 1;
+                else
+                    step = -1;
                 ingameScreenGui.selectedLetterIndex = Math.Max(0, Math.Min(nameLength - 1, ingameScreenGui.selectedLetterIndex + step));
                 ingameScreenGui.validCharIndex = validChars.IndexOf(ingameScreenGui.winnerName[ingameScreenGui.selectedLetterIndex]);
             }
@@ -1360,7 +1455,10 @@ namespace XNA_SIMPLE_ENGINE
         {
             RECORD_DATA record = new RECORD_DATA();
             string name = new string(ingameScreenGui.winnerName).Trim();
-            record.playerName = name.Length > 0 ? name : playerNames[winnerIndex];
+            if (name.Length > 0)
+                record.playerName = name;
+            else
+                record.playerName = playerNames[winnerIndex];
             record.score = players[winnerIndex].player.score;
             foreach (SignedInGamer gamer in Gamer.SignedInGamers)
                 if (gamer.PlayerIndex == ENGINE_GLOBALS.playerIndex[winnerIndex])
@@ -1521,7 +1619,7 @@ namespace XNA_SIMPLE_ENGINE
                         DrawPlayersIcons(ref spriteBatch);
                         DrawCenteredText(ref spriteBatch, "VS", ingameScreenGui.jackpotTextPos, Color.DarkViolet, 1.0f);
                         int countdown = (int)Math.Ceiling(introDuration - guiElapsedTime);
-                        DrawCenteredText(ref spriteBatch, countdown > 0 ? countdown.ToString() : "GO!", ingameScreenGui.timerPos, Color.Orange, 1.5f);
+                        DrawCenteredText(ref spriteBatch, countdown.ToString(), ingameScreenGui.timerPos, Color.Orange, 1.5f);
                         break;
 
                     case IngameScreenGuiTypes.INGAME_GUI:
@@ -1553,7 +1651,7 @@ namespace XNA_SIMPLE_ENGINE
                         DrawCenteredText(ref spriteBatch, "ENTER YOUR NAME", ingameScreenGui.winnerTextPos + new Vector2(0, 50), Color.Khaki, 0.7f);
                         DrawCenteredText(ref spriteBatch, new string(ingameScreenGui.winnerName), ingameScreenGui.winnerScorePos, Color.White, 1.0f);
                         Vector2 nameSize = gameGui.baseFont.MeasureString(new string(ingameScreenGui.winnerName));
-                        Vector2 arrowPos = ingameScreenGui.winnerScorePos - nameSize / 2 + new Vector2(SpriteFont.CharacterWidth * ingameScreenGui.selectedLetterIndex, nameSize.Y);
+                        Vector2 arrowPos = ingameScreenGui.winnerScorePos - nameSize / 2 + new Vector2(gameGui.baseFont.MeasureString(new string(ingameScreenGui.winnerName, 0, ingameScreenGui.selectedLetterIndex)).X, nameSize.Y);
                         spriteBatch.Draw(ingameScreenGui.arrow, arrowPos, null, Color.Lime, 0, Vector2.Zero, 0.1f, SpriteEffects.None, 0);
                         break;
 
@@ -1597,7 +1695,11 @@ namespace XNA_SIMPLE_ENGINE
             {
                 if (players[i].player.comboCount > 1 && matchTime - lastGoalTime[i] <= comboTime)
                 {
-                    Vector2 comboPos = (i == 0 ? ingameScreenGui.leftPlayerScorePos : ingameScreenGui.rightPlayerScorePos) + new Vector2(0, 50);
+                    Vector2 comboPos;
+                    if (i == 0)
+                        comboPos = ingameScreenGui.leftPlayerScorePos + new Vector2(0, 50);
+                    else
+                        comboPos = ingameScreenGui.rightPlayerScorePos + new Vector2(0, 50);
                     spriteBatch.Draw(ingameScreenGui.combo, comboPos, null, Color.White, 0, new Vector2(32, 32), 0.2f, SpriteEffects.None, 0);
                     DrawCenteredText(ref spriteBatch, "COMBO x" + players[i].player.comboCount, comboPos, new Color(ingameScreenGui.comboColor), 0.6f);
                 }
@@ -1613,7 +1715,11 @@ namespace XNA_SIMPLE_ENGINE
         {
             for (int i = 0; i < players.Length; i++)
             {
-                Vector2 iconPos = i == 0 ? ingameScreenGui.leftPlayerIconPos : ingameScreenGui.rightPlayerIconPos;
+                Vector2 iconPos;
+                if (i == 0)
+                    iconPos = ingameScreenGui.leftPlayerIconPos;
+                else
+                    iconPos = ingameScreenGui.rightPlayerIconPos;
                 spriteBatch.Draw(GetPlayerImage(i), iconPos, null, Color.White, 0, new Vector2(32, 32), 1.0f, SpriteEffects.None, 0);
             }
             DrawPlayersScores(ref spriteBatch);
@@ -1623,7 +1729,11 @@ namespace XNA_SIMPLE_ENGINE
         {
             for (int i = 0; i < players.Length; i++)
             {
-                Vector2 scorePos = i == 0 ? ingameScreenGui.leftPlayerScorePos : ingameScreenGui.rightPlayerScorePos;
+                Vector2 scorePos;
+                if (i == 0)
+                    scorePos = ingameScreenGui.leftPlayerScorePos;
+                else
+                    scorePos = ingameScreenGui.rightPlayerScorePos;
                 DrawCenteredText(ref spriteBatch, playerNames[i], scorePos - new Vector2(0, 40), Color.Khaki, 0.6f);
                 DrawCenteredText(ref spriteBatch, players[i].player.score.ToString(), scorePos, Color.White, 1.0f);
             }
