@@ -1281,25 +1281,32 @@ namespace XNA_SIMPLE_ENGINE
             }
 
             if (Pressed(pausingPlayer, Buttons.A))
+                ChooseMenuItem(pauseMenu.items[pauseMenu.selectedItemIndex].text);
+        }
+
+        /// <summary>
+        /// carries out the item chosen in the pause menu or in the final menu
+        /// </summary>
+        private void ChooseMenuItem(string text)
+        {
+            switch (text)
             {
-                switch (pauseMenu.items[pauseMenu.selectedItemIndex].text)
-                {
-                    case "RESUME":
-                        gameAudio.PlayMenuAccept();
-                        Resume();
-                        break;
-                    case "RESTART MATCH":
-                        gameAudio.PlayMenuAccept();
-                        InitializeMatch(true);
-                        break;
-                    case "SWAP TABLE":
-                        SwapTable();
-                        break;
-                    case "QUIT":
-                        gameAudio.PlayMenuAccept();
-                        Terminate();
-                        break;
-                }
+                case "RESUME":
+                    gameAudio.PlayMenuAccept();
+                    Resume();
+                    break;
+                case "RESTART MATCH":
+                case "RETRY":
+                    gameAudio.PlayMenuAccept();
+                    InitializeMatch(true);
+                    break;
+                case "SWAP TABLE":
+                    SwapTable();
+                    break;
+                case "QUIT":
+                    gameAudio.PlayMenuAccept();
+                    Terminate();
+                    break;
             }
         }
 
@@ -1501,22 +1508,7 @@ namespace XNA_SIMPLE_ENGINE
             }
 
             if (Pressed(0, Buttons.A))
-            {
-                switch (menu.items[menu.selectedItemIndex].text)
-                {
-                    case "RETRY":
-                        gameAudio.PlayMenuAccept();
-                        InitializeMatch(true);
-                        break;
-                    case "SWAP TABLE":
-                        SwapTable();
-                        break;
-                    case "QUIT":
-                        gameAudio.PlayMenuAccept();
-                        Terminate();
-                        break;
-                }
-            }
+                ChooseMenuItem(menu.items[menu.selectedItemIndex].text);
         }
         #endregion
 
