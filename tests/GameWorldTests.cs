@@ -357,6 +357,20 @@ namespace SpacePong.Tests
             float boost = world.players[0].player.boostPoints;
             Assert.Equal(infiniteBoost, boost == 100);
             Assert.Equal((int)boost, world.ingameScreenGui.leftBoostBar.percentage);
+
+            // the triggers released, the shuttle goes as fast as one that never boosted
+            float distance = StickUpDistance(world);
+            Assert.Equal(StickUpDistance(Match()), distance, 3);
+        }
+
+        // how far player 1 goes in 10 updates with the stick pushed up and no trigger
+        static float StickUpDistance(GAME_WORLD world)
+        {
+            float z = world.players[0].player.position.Z;
+            Hold(PlayerIndex.One, 0, new Vector2(0, 1));
+            GameDriver.Update(world, 10);
+            GamePad.SetState(PlayerIndex.One, GameDriver.AtRest);
+            return world.players[0].player.position.Z - z;
         }
 
         [Fact]

@@ -168,6 +168,20 @@ namespace SpacePong.Tests
             finally { Rest(); }
         }
 
+        // Items 200 x 40 at (100, 200) and (100, 240): the list, 200 x 80, centred in a 1280 x 720 viewport.
+        [Fact]
+        public void MenuList_CenteredInTheViewportBySize()
+        {
+            MENU_ITEM_LIST list = List(SelectionModes.UP_DOWN, "A", "B");
+            list.elements[0].destinationRectangle = new Rectangle(100, 200, 200, 40);
+            list.elements[1].destinationRectangle = new Rectangle(100, 240, 200, 40);
+
+            list.CenterInViewport(new Viewport { Width = 1280, Height = 720 });
+
+            Assert.Equal(new Rectangle(540, 320, 200, 40), list.elements[0].destinationRectangle);
+            Assert.Equal(new Rectangle(540, 360, 200, 40), list.elements[1].destinationRectangle);
+        }
+
         // ---------------------------------------------------------------- SPRITE_MESSAGE_MANAGER
 
         static List<SPRITE_MESSAGE> Shown(SPRITE_MESSAGE_MANAGER messages)
@@ -272,15 +286,15 @@ namespace SpacePong.Tests
             PROGRESSBAR bar = Bar(false);
             Assert.Equal(new Rectangle(20, 330, 256, 256), bar.destinationRectangle);
 
-            bar.SetPercentage(40); // 40 steps of Round(256 / 100) = 3 px
+            bar.SetPercentage(40); // Round(40 * 256 / 100) = 102 px
             bar.Update(1f);
-            Assert.Equal(new Rectangle(20, 330, 120, 256), bar.destinationRectangle);
-            Assert.Equal(new Rectangle(0, 0, 120, 256), bar.sourceRectangle);
+            Assert.Equal(new Rectangle(20, 330, 102, 256), bar.destinationRectangle);
+            Assert.Equal(new Rectangle(0, 0, 102, 256), bar.sourceRectangle);
 
             // drawn 2 px short of its percentage: one pixel a frame duration
-            bar.destinationRectangle.Width = bar.sourceRectangle.Width = 118;
+            bar.destinationRectangle.Width = bar.sourceRectangle.Width = 100;
             bar.SetFrameDuration(50);
-            int[] widths = { 118, 119, 120, 120 };
+            int[] widths = { 100, 101, 102, 102 };
             float[] deltas = { 0.03f, 0.03f, 0.05f, 0.05f };
             for (int i = 0; i < deltas.Length; i++)
             {
@@ -290,9 +304,9 @@ namespace SpacePong.Tests
             }
         }
 
-        // A vertical bar at (20, 330) fills from the bottom, 3 px a percent, clipped to the texture.
+        // A vertical bar at (20, 330) fills from the bottom, 2.56 px a percent, clipped to the texture.
         [Theory]
-        [InlineData(40, 180, 76)]
+        [InlineData(40, 154, 102)]
         [InlineData(0, 256, 0)]
         [InlineData(150, 0, 256)]
         public void Bar_VerticalFillsFromTheBottom(int percentage, int top, int height)
@@ -319,15 +333,16 @@ namespace SpacePong.Tests
         }
 
         [Theory]
-        [InlineData(2.5f, 3, 3)]
-        [InlineData(2.49f, 2, 3)]
-        [InlineData(2f, 2, 2)]
-        [InlineData(-2.5f, -2, -2)]
-        [InlineData(-2.7f, -3, -2)]
-        public void Round_HalfUp_RoundToNextInteger_Up(float value, int rounded, int roundedUp)
+        [InlineData(2.5f, 3, 3, 0.5f)]
+        [InlineData(2.49f, 2, 3, 0.49f)]
+        [InlineData(2f, 2, 2, 0f)]
+        [InlineData(-2.5f, -2, -2, -0.5f)]
+        [InlineData(-2.7f, -3, -2, -0.7f)]
+        public void Round_HalfUp_RoundToNextInteger_Up_DecimalPart(float value, int rounded, int roundedUp, float decimalPart)
         {
             Assert.Equal(rounded, AuxLibrary.Round(value));
             Assert.Equal(roundedUp, AuxLibrary.RoundToNextInteger(value));
+            Assert.Equal(decimalPart, AuxLibrary.DecimalPart(value), 4);
         }
 
         // Centres (0,0,0) and (3,4,0): 5 apart.

@@ -4,6 +4,7 @@ using System.Linq;
 using GAME_MAP;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Graphics;
 using Xunit;
 
 namespace SpacePong.Tests
@@ -129,6 +130,20 @@ namespace SpacePong.Tests
             Assert.Equal(-5, corner.Z - 100, 3);
         }
 
+        // Two vertices of 24 bytes, a position then a normal: only the positions make the box.
+        [Fact]
+        public void ModelBoxReadsOnlyThePositionsOfItsVertices()
+        {
+            Vector3[] positionsAndNormals = { new Vector3(-1, -2, -3), new Vector3(0, 9, 0), new Vector3(4, 5, 6), new Vector3(0, -9, 0) };
+            ModelMesh mesh = new ModelMesh { VertexBuffer = new VertexBuffer(null, 48, BufferUsage.None) };
+            mesh.VertexBuffer.SetData(positionsAndNormals);
+            mesh.MeshParts.Add(new ModelMeshPart { NumVertices = 2, VertexStride = 24 });
+            MODEL model = new MODEL { model = new Model() };
+            model.model.Meshes.Add(mesh);
+
+            Assert.Equal(new BoundingBox(new Vector3(-1, -2, -3), new Vector3(4, 5, 6)), model.ComputeBoundingBox(0, 0, 0, 1, 1, 1));
+        }
+
         [Theory]
         [InlineData(true, 0F)]
         [InlineData(false, 10F)]
@@ -230,6 +245,19 @@ namespace SpacePong.Tests
             Run(map, 40, 0.05F);
             Assert.Equal(EmitterStates.DISABLED, map.body.emitters[0].currentState);
             Assert.DoesNotContain(particles, p => p.visible);
+        }
+
+        [Fact]
+        public void EmitterCopyKeepsItsBlendingAndItsDisableRequest()
+        {
+            MAP map = LoadText(MapText(Emitter, "0", "0"));
+            map.body.emitters[0].DisableWhenPossible();
+            EMITTER copy;
+            EMITTER.Copy(ref map.body.emitters[0], out copy);
+
+            Assert.Equal(EmitterBlendTypes.ADDITIVE, copy.blendMode);
+            copy.Update(0.05F);
+            Assert.Equal(EmitterStates.DISABLED, copy.currentState);
         }
     }
 }

@@ -71,6 +71,26 @@ namespace SpacePong.Tests
             Assert.Equal(Menu.MAIN_MENU, game.nextMenu);
         }
 
+        [Fact]
+        public void Start_WithMultiThreadingTheGameIsBuilt_WithoutBloomTheMenusShow()
+        {
+            try
+            {
+                ENGINE_GLOBALS.gameSettings.multiThreading = true;
+                new engineMain();
+                ENGINE_GLOBALS.gameSettings.multiThreading = false;
+
+                ENGINE_GLOBALS.gameSettings.bloom = false;
+                engineMain game = MainMenu();
+                Assert.Equal("MenuEffect", game.menuEffect.CurrentTechnique.Name); // the menus fade through the named technique
+            }
+            finally
+            {
+                ENGINE_GLOBALS.gameSettings.multiThreading = false;
+                ENGINE_GLOBALS.gameSettings.bloom = true;
+            }
+        }
+
         // ------------------------------------------------------------ 2. main menu
 
         [Fact]

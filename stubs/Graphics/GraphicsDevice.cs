@@ -3,6 +3,7 @@
 // texts that SpriteBatch.DrawString drew, grouped by the surface they were drawn on.
 using System;
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
 using System.Text;
 
 namespace Microsoft.Xna.Framework.Graphics
@@ -229,16 +230,17 @@ namespace Microsoft.Xna.Framework.Graphics
 
     public class VertexBuffer
     {
-        Array data;
+        byte[] bytes;
 
         public VertexBuffer(GraphicsDevice graphicsDevice, int sizeInBytes, BufferUsage usage) { }
 
-        public void SetData<T>(T[] data) where T : struct { this.data = (T[])data.Clone(); }
+        public void SetData<T>(T[] data) where T : struct { bytes = MemoryMarshal.AsBytes(data.AsSpan()).ToArray(); }
 
-        public void GetData<T>(T[] data) where T : struct
+        /// <summary>Reads elementCount values, one every vertexStride bytes from offsetInBytes.</summary>
+        public void GetData<T>(int offsetInBytes, T[] data, int startIndex, int elementCount, int vertexStride) where T : struct
         {
-            if (this.data != null)
-                Array.Copy(this.data, data, Math.Min(this.data.Length, data.Length));
+            for (int i = 0; i < elementCount; i++)
+                data[startIndex + i] = MemoryMarshal.Read<T>(bytes.AsSpan(offsetInBytes + i * vertexStride));
         }
     }
 }

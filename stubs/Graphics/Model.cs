@@ -8,6 +8,9 @@ namespace Microsoft.Xna.Framework.Graphics
     {
         public Effect Effect;
         public int NumVertices;
+        public int BaseVertex;
+        public int StreamOffset;
+        public int VertexStride;
     }
 
     public class ModelMesh
@@ -38,7 +41,7 @@ namespace Microsoft.Xna.Framework.Graphics
             ModelMesh mesh = new ModelMesh();
             mesh.VertexBuffer = new VertexBuffer(null, corners.Length * sizeof(float) * 3, BufferUsage.None);
             mesh.VertexBuffer.SetData(corners);
-            mesh.MeshParts.Add(new ModelMeshPart { NumVertices = corners.Length });
+            mesh.MeshParts.Add(new ModelMeshPart { NumVertices = corners.Length, VertexStride = sizeof(float) * 3 });
 
             Model model = new Model();
             model.Meshes.Add(mesh);

@@ -23,18 +23,16 @@ namespace GAME_MAP
 
             foreach (ModelMesh mesh in model.Meshes)
             {
-                int verticesCount = 0;
+                //each part reads only the positions of its vertices
                 foreach (ModelMeshPart part in mesh.MeshParts)
                 {
-                    verticesCount += part.NumVertices;
-                }
+                    Vector3[] vertices = new Vector3[part.NumVertices];
+                    mesh.VertexBuffer.GetData<Vector3>(part.StreamOffset + part.BaseVertex * part.VertexStride, vertices, 0, part.NumVertices, part.VertexStride);
 
-                Vector3[] vertices = new Vector3[verticesCount];
-                mesh.VertexBuffer.GetData<Vector3>(vertices);
-
-                for (int i = 0; i < verticesCount; i++)
-                {
-                    points.Add(Vector3.Transform(vertices[i], transform));
+                    for (int i = 0; i < part.NumVertices; i++)
+                    {
+                        points.Add(Vector3.Transform(vertices[i], transform));
+                    }
                 }
             }
 

@@ -136,11 +136,11 @@ namespace AUX_LIBRARY
                     }
 
                 //restituisce la parte decimale del float
-                public static int DecimalPart(float f)
+                public static float DecimalPart(float f)
                     {
                         float s = (int)f;
                         float toReturn = f - s;
-                        return (int)toReturn;
+                        return toReturn;
                     }
 
                 //restituisce il valore intero del numero arrotondato all'intero più vicino

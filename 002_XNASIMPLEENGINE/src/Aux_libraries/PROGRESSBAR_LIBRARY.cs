@@ -26,7 +26,7 @@ namespace GUI_ELEMENTS
                 public int fullHeight;
                 public int fullWidth;
 
-                public int minimumStep;
+                public float minimumStep;
 
                 public Rectangle destinationRectangle;
                 public Rectangle sourceRectangle;
@@ -64,7 +64,7 @@ namespace GUI_ELEMENTS
                                 this.sourceRectangle = new Rectangle(0, 0, this.fullWidth, this.fullHeight);
                                 this.newSourceRectangle = this.sourceRectangle;
 
-                                this.minimumStep = AuxLibrary.Round((float)(this.fullHeight / 100f));
+                                this.minimumStep = this.fullHeight / 100f;
 
                             }
                         else
@@ -75,7 +75,7 @@ namespace GUI_ELEMENTS
                                 this.sourceRectangle = new Rectangle(0, 0, 0, this.fullHeight);
                                 this.newSourceRectangle = this.sourceRectangle;
 
-                                this.minimumStep = AuxLibrary.Round((float)(this.fullWidth / 100f));
+                                this.minimumStep = this.fullWidth / 100f;
                             }
 
 
@@ -97,7 +97,7 @@ namespace GUI_ELEMENTS
 
                         if (this.vertical)
                             {
-                                this.newSourceRectangle.Y = (100 - this.percentage) * this.minimumStep;
+                                this.newSourceRectangle.Y = AuxLibrary.Round((100 - this.percentage) * this.minimumStep);
                                 if (this.newSourceRectangle.Y > this.fullHeight)
                                     this.newSourceRectangle.Y = this.fullHeight;
                                 else if (this.newSourceRectangle.Y < 0)
@@ -108,7 +108,7 @@ namespace GUI_ELEMENTS
                             }
                         else
                             {
-                                this.newDestRectangle.Width = this.percentage * this.minimumStep;
+                                this.newDestRectangle.Width = AuxLibrary.Round(this.percentage * this.minimumStep);
                                 if (this.newDestRectangle.Width > this.fullWidth)
                                     this.newDestRectangle.Width = this.fullWidth;
 

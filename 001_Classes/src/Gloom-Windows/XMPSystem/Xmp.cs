@@ -20,7 +20,7 @@ namespace GAME_MAP
             this.color = color;
         }
 
-        public static int SizeInBytes = sizeof(float) * 9;
+        public static int SizeInBytes = sizeof(float) * 6;
 
         public static VertexElement[] VertexElements = new VertexElement[]{
             new VertexElement(0,0,VertexElementFormat.Vector3, VertexElementMethod.Default, VertexElementUsage.Position,0),
@@ -69,6 +69,7 @@ namespace GAME_MAP
         {
             destinationEmitter = new EMITTER();
             destinationEmitter.allParticlesEnded = sourceEmitter.allParticlesEnded;
+            destinationEmitter.blendMode = sourceEmitter.blendMode;
             destinationEmitter.centerToMax = sourceEmitter.centerToMax;
             destinationEmitter.centerToMin = sourceEmitter.centerToMin;
             destinationEmitter.currentState = sourceEmitter.currentState;
@@ -102,6 +103,7 @@ namespace GAME_MAP
             destinationEmitter.totalTime = sourceEmitter.totalTime;
             destinationEmitter.trasformedEmitArea = sourceEmitter.trasformedEmitArea;
             destinationEmitter.vertexDeclaration = sourceEmitter.vertexDeclaration;
+            destinationEmitter.waitingDisabledState = sourceEmitter.waitingDisabledState;
 
             destinationEmitter.vertices = new VertexPointSprite[sourceEmitter.vertices.Length];
             for (int i = 0; i < destinationEmitter.vertices.Length; i++)

@@ -156,6 +156,7 @@ namespace XNA_SIMPLE_ENGINE
 		public void Draw(ref GraphicsDeviceManager graphics, Effect customEffect, string techniqueName)
 		{
 
+			customEffect.CurrentTechnique = customEffect.Techniques[techniqueName];
 			customEffect.Begin();
 			customEffect.Techniques[techniqueName].Passes[0].Begin();
 			graphics.GraphicsDevice.DrawUserIndexedPrimitives<VertexPositionTexture>(PrimitiveType.TriangleList, vertices, 0, vertices.Length, indices, 0, 2);

@@ -116,7 +116,7 @@ namespace XNA_SIMPLE_ENGINE
             graphics.PreparingDeviceSettings += new EventHandler<PreparingDeviceSettingsEventArgs>(graphics_PreparingDeviceSettings);
 
             if (ENGINE_GLOBALS.gameSettings.multiThreading)
-                updateThread = new Thread(new ThreadStart(UpdateDelegate.Invoke));
+                updateThread = new Thread(new ThreadStart(delegate { UpdateDelegate.Invoke(); }));
 
         }
 
@@ -190,8 +190,7 @@ namespace XNA_SIMPLE_ENGINE
             graphics.GraphicsDevice.RenderState.PointSizeMax = 5000;
             graphics.GraphicsDevice.RenderState.DepthBufferEnable = true;
 
-            if (ENGINE_GLOBALS.gameSettings.bloom)
-                screenQuad = new SCREEN_ALIGNED_QUAD(ref graphics, ref content);
+            screenQuad = new SCREEN_ALIGNED_QUAD(ref graphics, ref content);
 
             SetState(GameState.GAME_MENU);
 
@@ -1143,8 +1142,8 @@ namespace XNA_SIMPLE_ENGINE
 
 
                 }
-                updateThread.Abort();
                 gameWorld.Unload();
+                updateThread.Abort();
 
 
             }

@@ -292,6 +292,10 @@ namespace XNA_SIMPLE_ENGINE
                 {
                     movementSpeed = MathHelper.Lerp(minSpeed, maxSpeed, (currentPadState).Triggers.Right);
                 }
+                else
+                {
+                    movementSpeed = minSpeed;
+                }
             }
             else
             {

@@ -207,6 +207,9 @@ namespace GUI_ELEMENTS
                         boundingRectangle.Height = bottom;
                     }
                 }
+                //boundingRectangle.Width e Height --> dimensioni della lista
+                boundingRectangle.Width -= boundingRectangle.X;
+                boundingRectangle.Height -= boundingRectangle.Y;
             }
         }
         /// <summary>
