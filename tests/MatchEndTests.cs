@@ -12,7 +12,7 @@ using Xunit;
 
 namespace SpacePong.Tests
 {
-    /// <summary>Job 10 (pause menu) and job 11 (match end, name entry, records, final menu).</summary>
+    /// <summary>The pause menu and the match end: winner, name entry, records, final menu.</summary>
     public class MatchEndTests : IDisposable
     {
         // the trial mode, the signed-in gamers, the storage and the victories go back as a new run finds them

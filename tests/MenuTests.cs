@@ -13,7 +13,7 @@ using Menu = XNA_SIMPLE_ENGINE.engineMain.MenuTypes;
 namespace SpacePong.Tests
 {
     /// <summary>
-    /// The menus (DESIGN section 7, jobs 1 to 8), driven frame by frame through engineMain with the pads,
+    /// The menus, from the start to the difficulty menu, driven frame by frame through engineMain with the pads,
     /// then the rules they rest on: the match options, the records saved and loaded.
     /// </summary>
     [Collection("game state")]

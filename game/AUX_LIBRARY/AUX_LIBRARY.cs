@@ -33,9 +33,7 @@ namespace AUX_LIBRARY
                         Vector3 rota3 = Vector3.Cross(newUp, rota1);
 
 
-                        Matrix toReturn = new Matrix(rota1.X, rota1.Y, rota1.Z, 0, rota3.X, rota3.Y, rota3.Z, 0, newUp.X, newUp.Y, newUp.Z, 0, 0, 0, 0, 1);
-
-                        return toReturn;
+                        return new Matrix(rota1.X, rota1.Y, rota1.Z, 0, rota3.X, rota3.Y, rota3.Z, 0, newUp.X, newUp.Y, newUp.Z, 0, 0, 0, 0, 1);
 
                     }
 
@@ -131,16 +129,13 @@ namespace AUX_LIBRARY
                 public static int IntegerPart(float f)
                     {
 
-                        float s = (int)f;
-                        return (int)s;
+                        return (int)f;
                     }
 
                 //restituisce la parte decimale del float
                 public static float DecimalPart(float f)
                     {
-                        float s = (int)f;
-                        float toReturn = f - s;
-                        return toReturn;
+                        return f - (int)f;
                     }
 
                 //restituisce il valore intero del numero arrotondato all'intero più vicino
@@ -152,7 +147,7 @@ namespace AUX_LIBRARY
                             {
                                 s++;
                             }
-                        return (int)s;
+                        return s;
                     }
                 //arrotonda per eccesso
                 public static int RoundToNextInteger(float f)
@@ -163,7 +158,7 @@ namespace AUX_LIBRARY
                             {
                                 s = s + 1;
                             }
-                        return (int)s;
+                        return s;
                     }
 
 

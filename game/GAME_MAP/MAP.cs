@@ -191,7 +191,7 @@ namespace GAME_MAP {
                                             Matrix.CreateRotationY(MathHelper.ToRadians(180.0f)) *
                                             Matrix.CreateTranslation(new Vector3(0.0f, -20.0f, 0.0f));
 
-                //4rth: ingame screen variables loading
+                //ingame screen variables loading
                 ingameScreenModelIndex = GetModelIndex("IngameScreenModel");
                 ingameScreenMaterialIndex = GetMaterialIndex("IngameScreenMaterial");
 

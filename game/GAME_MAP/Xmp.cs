@@ -148,30 +148,20 @@ namespace GAME_MAP
 
         public Vector3 ComputeCenterToMaxDistances()
         {
-            Vector3 centerToMax;
-            Vector3 emitAreaCenter = new Vector3();
-
-            emitAreaCenter = (emitArea.Min + emitArea.Max) / 2;
-            centerToMax = new Vector3(
+            Vector3 emitAreaCenter = (emitArea.Min + emitArea.Max) / 2;
+            return new Vector3(
                 MathHelper.Distance(emitAreaCenter.X, trasformedEmitArea.Max.X),
                 MathHelper.Distance(emitAreaCenter.Y, trasformedEmitArea.Max.Y),
                 MathHelper.Distance(emitAreaCenter.Z, trasformedEmitArea.Max.Z));
-
-            return centerToMax;
         }
 
         public Vector3 ComputeCenterToMinDistances()
         {
-            Vector3 centerToMin;
-            Vector3 emitAreaCenter = new Vector3();
-
-            emitAreaCenter = (emitArea.Min + emitArea.Max) / 2;
-            centerToMin = new Vector3(
+            Vector3 emitAreaCenter = (emitArea.Min + emitArea.Max) / 2;
+            return new Vector3(
                 MathHelper.Distance(emitAreaCenter.X, trasformedEmitArea.Min.X),
                 MathHelper.Distance(emitAreaCenter.Y, trasformedEmitArea.Min.Y),
                 MathHelper.Distance(emitAreaCenter.Z, trasformedEmitArea.Min.Z));
-
-            return centerToMin;
         }
 
         public void TraslateEmitArea()

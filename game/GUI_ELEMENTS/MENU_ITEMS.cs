@@ -15,7 +15,7 @@ namespace GUI_ELEMENTS
     {
         public string name = "NONAME";
         public bool enabled = true;
-        public int[] images = new int[3];
+        public int[] images = new int[(int)ItemImageStates.STATES_COUNT];
 
         public int textFontIndex = 0;
         public string text = "NULL";

@@ -226,8 +226,7 @@ namespace GUI_ELEMENTS
         /// <returns></returns>
         public Vector2 GetCenter()
         {
-            Vector2 center = new Vector2(boundingRectangle.Width / 2, boundingRectangle.Height / 2);
-            return center;
+            return new Vector2(boundingRectangle.Width / 2, boundingRectangle.Height / 2);
         }
         #endregion
     }

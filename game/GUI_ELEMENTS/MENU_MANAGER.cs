@@ -129,12 +129,12 @@ namespace GUI_ELEMENTS
 
         public Vector2 GetItemPosition(int listIndex, int itemIndex)
         {
-            return new Vector2((float)menuItemLists[listIndex].elements[itemIndex].destinationRectangle.X, (float)menuItemLists[listIndex].elements[itemIndex].destinationRectangle.Y);
+            return new Vector2(menuItemLists[listIndex].elements[itemIndex].destinationRectangle.X, menuItemLists[listIndex].elements[itemIndex].destinationRectangle.Y);
         }
 
         public Vector2 GetItemSize(int listIndex, int itemIndex)
         {
-            return new Vector2((float)menuItemLists[listIndex].elements[itemIndex].destinationRectangle.Width, (float)menuItemLists[listIndex].elements[itemIndex].destinationRectangle.Height);
+            return new Vector2(menuItemLists[listIndex].elements[itemIndex].destinationRectangle.Width, menuItemLists[listIndex].elements[itemIndex].destinationRectangle.Height);
         }
 
         public Vector2 GetItemTextSize(int listIndex, int itemIndex)

@@ -323,8 +323,7 @@ namespace XMP_Loader
                 map.body.messengers[i] = new MESSENGER();
                 map.body.messengers[i].position = input.ReadVector3();
                 float radius = (float)input.ReadDouble();
-                BoundingSphere sphere = new BoundingSphere(map.body.messengers[i].position, radius);
-                map.body.messengers[i].detectionSphere = sphere;
+                map.body.messengers[i].detectionSphere = new BoundingSphere(map.body.messengers[i].position, radius);
                 map.body.messengers[i].sendCondition = (SendConditions)input.ReadInt32();
                 map.body.messengers[i].messagesCount = input.ReadInt32();
                 map.body.messengers[i].messages = new MESSAGE[map.body.messengers[i].messagesCount];

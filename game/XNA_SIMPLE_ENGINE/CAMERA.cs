@@ -42,7 +42,7 @@ namespace XNA_SIMPLE_ENGINE
 
         const float maxCameraDistance = 300.0f;
 
-        #region boscode
+        #region shake
         float minShake;
         float maxShake;
         public Vector3 shakeVector;
@@ -78,7 +78,7 @@ namespace XNA_SIMPLE_ENGINE
             viewport.Height = viewportHeight;
             viewport.Width = viewportWidth;
 
-            this.aspectRatio = (float)viewport.Width / (float)viewport.Height;
+            this.aspectRatio = (float)viewport.Width / viewport.Height;
 
             Matrix.CreatePerspectiveFieldOfView(
                 fieldOfView,        //field of view in radians
@@ -248,8 +248,8 @@ namespace XNA_SIMPLE_ENGINE
                 out this.view);
         }
 
-        #endregion upadte
-#region uppdate shake
+        #endregion update
+#region update shake
         public void UpdateShake(
             ref float timeDelta,
             PlayerIndex? playerIndex)

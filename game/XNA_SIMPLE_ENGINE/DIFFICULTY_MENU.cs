@@ -29,8 +29,8 @@ namespace XNA_SIMPLE_ENGINE
             this.spriteFont = spriteFont;
             ///////////get the displayed options
             this.position = position;
-            this.position.X = (float)graphics.GraphicsDevice.Viewport.Width * (position.X / ENGINE_GLOBALS.referenceResolution.X);             //xpos
-            this.position.Y = (float)graphics.GraphicsDevice.Viewport.Height * (position.Y / ENGINE_GLOBALS.referenceResolution.Y);            //ypos
+            this.position.X = graphics.GraphicsDevice.Viewport.Width * (position.X / ENGINE_GLOBALS.referenceResolution.X);             //xpos
+            this.position.Y = graphics.GraphicsDevice.Viewport.Height * (position.Y / ENGINE_GLOBALS.referenceResolution.Y);            //ypos
 
             ///////////////////////////////////////
             this.items = new MAIN_MENU.MAIN_MENU_ITEM[3];

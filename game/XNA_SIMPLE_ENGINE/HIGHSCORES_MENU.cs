@@ -35,23 +35,23 @@ namespace XNA_SIMPLE_ENGINE
             this.spriteBatch = new SpriteBatch(graphics.GraphicsDevice);
             this.spriteFont = spriteFont;
             this.position = position;
-            this.position.X = ((float)(graphics.GraphicsDevice.Viewport.Width * position.X)) / ((float)ENGINE_GLOBALS.referenceResolution.X);
-            this.position.Y = ((float)(graphics.GraphicsDevice.Viewport.Height * position.Y)) / ((float)ENGINE_GLOBALS.referenceResolution.Y);
-            this.items = new HIGHSCORES_MENU_ITEM[10];
+            this.position.X = graphics.GraphicsDevice.Viewport.Width * position.X / ENGINE_GLOBALS.referenceResolution.X;
+            this.position.Y = graphics.GraphicsDevice.Viewport.Height * position.Y / ENGINE_GLOBALS.referenceResolution.Y;
+            this.items = new HIGHSCORES_MENU_ITEM[ENGINE_GLOBALS.recordsCount];
         }
 
         public void Initialize(ref GraphicsDeviceManager graphics)
         {
             this.biggerSizeX = 0.0f;
-            float temp;
+            float textWidth;
             for (int i = 0; i < this.items.Length; i++)
             {
                 if (ENGINE_GLOBALS.highScoresData.recordData[i].score > 0)
                     this.items[i].text = ENGINE_GLOBALS.highScoresData.recordData[i].playerName + ": " + ENGINE_GLOBALS.highScoresData.recordData[i].score;
                 else this.items[i].text = ENGINE_GLOBALS.highScoresData.recordData[i].playerName;
-                temp = this.spriteFont.MeasureString(this.items[i].text).X;
-                if (temp > this.biggerSizeX)
-                    this.biggerSizeX = temp;
+                textWidth = this.spriteFont.MeasureString(this.items[i].text).X;
+                if (textWidth > this.biggerSizeX)
+                    this.biggerSizeX = textWidth;
             }
 
             for (int i = 0; i < this.items.Length; i += 2)

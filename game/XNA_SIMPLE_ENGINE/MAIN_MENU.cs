@@ -32,8 +32,8 @@ namespace XNA_SIMPLE_ENGINE
             spriteBatch = new SpriteBatch(graphics.GraphicsDevice);
             this.spriteFont = spriteFont;
             this.position = position;
-            this.position.X = ((float)(graphics.GraphicsDevice.Viewport.Width * position.X)) / ((float)ENGINE_GLOBALS.referenceResolution.X);
-            this.position.Y = ((float)(graphics.GraphicsDevice.Viewport.Height * position.Y)) / ((float)ENGINE_GLOBALS.referenceResolution.Y);
+            this.position.X = graphics.GraphicsDevice.Viewport.Width * position.X / ENGINE_GLOBALS.referenceResolution.X;
+            this.position.Y = graphics.GraphicsDevice.Viewport.Height * position.Y / ENGINE_GLOBALS.referenceResolution.Y;
             this.items = new MAIN_MENU_ITEM[5];
             this.Initialize(ref graphics);
         }
@@ -59,7 +59,7 @@ namespace XNA_SIMPLE_ENGINE
                 items[i].textPos.X = -this.spriteFont.MeasureString(this.items[i].text).X;
             }
 
-            float sizeX = 0.0f;
+            float totalHeight = 0.0f;
             float delay = 0.07f * 5.0f;
             float yPos = this.position.Y;
             for (int i = 0; i < this.items.Length; i++)
@@ -67,7 +67,7 @@ namespace XNA_SIMPLE_ENGINE
                 items[i].delay = delay;
                 items[i].elapsedDelayTime = 0.0f;
                 delay -= 0.07f;
-                sizeX += this.spriteFont.MeasureString(this.items[i].text).Y+10.0f;
+                totalHeight += this.spriteFont.MeasureString(this.items[i].text).Y+10.0f;
                 items[i].textPos.Y = yPos;
                 yPos += this.spriteFont.MeasureString(this.items[i].text).Y + 10.0f;
                 items[i].origin = new Vector2(0.0f, 0.0f);

@@ -48,14 +48,14 @@ namespace XNA_SIMPLE_ENGINE
             this.items[2].text = "QUIT";
             for (int i = 0; i < this.items.Length; i += 2)
             {
-                this.items[i].textPos.X = (float)screenWidth + this.spriteFont.MeasureString(this.items[i].text).X / 2f;
+                this.items[i].textPos.X = screenWidth + this.spriteFont.MeasureString(this.items[i].text).X / 2f;
             }
             for (int i = 1; i < this.items.Length; i += 2)
             {
                 this.items[i].textPos.X = -this.spriteFont.MeasureString(this.items[i].text).X / 2f;
             }
-            float posy = 0f;
-            float delay = 0.07f * (float)this.items.Length;
+            float totalHeight = 0f;
+            float delay = 0.07f * this.items.Length;
             float destinationY = this.position.Y;
             float vPadding = -10f;
             for (int i = 0; i < this.items.Length; i++)
@@ -63,7 +63,7 @@ namespace XNA_SIMPLE_ENGINE
                 this.items[i].delay = delay;
                 this.items[i].elapsedDelayTime = 0f;
                 delay -= 0.07f;
-                posy += this.spriteFont.MeasureString(this.items[i].text).Y + vPadding;
+                totalHeight += this.spriteFont.MeasureString(this.items[i].text).Y + vPadding;
                 this.items[i].textPos.Y = destinationY;
                 destinationY += this.spriteFont.MeasureString(this.items[i].text).Y + vPadding;
                 this.items[i].origin = default(Vector2);
@@ -73,13 +73,13 @@ namespace XNA_SIMPLE_ENGINE
                 this.items[i].newScale = 1f;
             }
             this.iconsScale = 1.2f;
-            this.iconsDelay = 0.07f * (float)(this.items.Length + 2);
+            this.iconsDelay = 0.07f * (this.items.Length + 2);
             this.elapsedIconsDelay = 0f;
             this.iconsPositions = new Vector2[2];
             this.iconsCenter = new Vector2(32f, 32f);
             this.iconsPositions[0].X = -(this.iconsCenter.X * 2f * this.iconsScale);
             this.iconsPositions[0].Y = this.iconsDestinations[0].Y;
-            this.iconsPositions[1].X = (float)screenWidth + this.iconsCenter.X * 2f * this.iconsScale;
+            this.iconsPositions[1].X = screenWidth + this.iconsCenter.X * 2f * this.iconsScale;
             this.iconsPositions[1].Y = this.iconsDestinations[1].Y;
         }
 

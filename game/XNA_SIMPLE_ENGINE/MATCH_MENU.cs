@@ -71,13 +71,13 @@ namespace XNA_SIMPLE_ENGINE
             //coordinates are relative and are based on the reference resolution, so we must
             //update the coordinates to match the actual resolution the game is running on
             /////////////////////////////////
-            this.position.X = (float)graphics.GraphicsDevice.Viewport.Width * (position.X / ENGINE_GLOBALS.referenceResolution.X);                           //xpos
-            this.position.Y = (float)graphics.GraphicsDevice.Viewport.Height * (position.Y / ENGINE_GLOBALS.referenceResolution.Y);                         //ypos
+            this.position.X = graphics.GraphicsDevice.Viewport.Width * (position.X / ENGINE_GLOBALS.referenceResolution.X);                           //xpos
+            this.position.Y = graphics.GraphicsDevice.Viewport.Height * (position.Y / ENGINE_GLOBALS.referenceResolution.Y);                         //ypos
             //////////////////////////////////
-            this.iconsDestinations[0].X = (float)graphics.GraphicsDevice.Viewport.Width * (this.iconsDestinations[0].X / ENGINE_GLOBALS.referenceResolution.X);        //x
-            this.iconsDestinations[0].Y = (float)graphics.GraphicsDevice.Viewport.Height * (this.iconsDestinations[0].Y / ENGINE_GLOBALS.referenceResolution.Y);       //y
-            this.iconsDestinations[1].X = (float)graphics.GraphicsDevice.Viewport.Width * (this.iconsDestinations[1].X / ENGINE_GLOBALS.referenceResolution.X);        //x
-            this.iconsDestinations[1].Y = (float)graphics.GraphicsDevice.Viewport.Height * (this.iconsDestinations[1].Y / ENGINE_GLOBALS.referenceResolution.Y);       //y
+            this.iconsDestinations[0].X = graphics.GraphicsDevice.Viewport.Width * (this.iconsDestinations[0].X / ENGINE_GLOBALS.referenceResolution.X);        //x
+            this.iconsDestinations[0].Y = graphics.GraphicsDevice.Viewport.Height * (this.iconsDestinations[0].Y / ENGINE_GLOBALS.referenceResolution.Y);       //y
+            this.iconsDestinations[1].X = graphics.GraphicsDevice.Viewport.Width * (this.iconsDestinations[1].X / ENGINE_GLOBALS.referenceResolution.X);        //x
+            this.iconsDestinations[1].Y = graphics.GraphicsDevice.Viewport.Height * (this.iconsDestinations[1].Y / ENGINE_GLOBALS.referenceResolution.Y);       //y
 
 
 
@@ -201,8 +201,8 @@ namespace XNA_SIMPLE_ENGINE
 
             //vs pos
             this.vsPos = new Vector2();
-            this.vsPos.X = (iconsDestinations[1].X + iconsDestinations[0].X) / 2; ;
-            this.vsPos.Y = (iconsDestinations[1].Y + iconsDestinations[0].Y) / 2; ;
+            this.vsPos.X = (iconsDestinations[1].X + iconsDestinations[0].X) / 2;
+            this.vsPos.Y = (iconsDestinations[1].Y + iconsDestinations[0].Y) / 2;
         }
 
         //--------------------------------------------------------------
@@ -304,7 +304,7 @@ namespace XNA_SIMPLE_ENGINE
                                 fixedString = fixedString.Replace(@"<", @"");
                                 fixedString = fixedString.Replace(@">", @"");
 
-                                float itemValue = (float)float.Parse(fixedString) * 60;            //minutes in seconds
+                                float itemValue = float.Parse(fixedString) * 60;            //minutes in seconds
 
                                 //set the current game time limit
                                 ENGINE_GLOBALS.currentTimeLimit = itemValue;

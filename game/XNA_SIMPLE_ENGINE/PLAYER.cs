@@ -344,7 +344,7 @@ namespace XNA_SIMPLE_ENGINE
             if (leftSide)
             {
                 // un valore maggiore restituisce una potenza maggiore del colpo, un valore minore è lo minimo di media potenza nel ping pong virtuale.
-                hitPower = MathHelper.Lerp(minHitPower, maxHitPower, (float)Math.Abs(rotationY) / maxAbsoluteRotationY);
+                hitPower = MathHelper.Lerp(minHitPower, maxHitPower, Math.Abs(rotationY) / maxAbsoluteRotationY);
 
                 if (currentPadState.Buttons.A == ButtonState.Pressed)
                 {
@@ -352,7 +352,7 @@ namespace XNA_SIMPLE_ENGINE
                     {
                         rotationY += 20 * time;
 
-                        hitPower = MathHelper.Lerp(minHitPower, maxHitPower, (float)Math.Abs(rotationY) / maxAbsoluteRotationY);
+                        hitPower = MathHelper.Lerp(minHitPower, maxHitPower, Math.Abs(rotationY) / maxAbsoluteRotationY);
 
                     }
                     else
@@ -366,7 +366,7 @@ namespace XNA_SIMPLE_ENGINE
                     if (rotationY > -maxAbsoluteRotationY)
                     {
                         rotationY -= 20 * time;
-                        hitPower = MathHelper.Lerp(minHitPower, maxHitPower, (float)Math.Abs(rotationY) / maxAbsoluteRotationY);
+                        hitPower = MathHelper.Lerp(minHitPower, maxHitPower, Math.Abs(rotationY) / maxAbsoluteRotationY);
                     }
                     else
                     {
@@ -381,7 +381,7 @@ namespace XNA_SIMPLE_ENGINE
             }
             else
             {
-                hitPower = MathHelper.Lerp(minHitPower, maxHitPower, (float)Math.Abs(rotationY) / maxAbsoluteRotationY);
+                hitPower = MathHelper.Lerp(minHitPower, maxHitPower, Math.Abs(rotationY) / maxAbsoluteRotationY);
 
                 if (currentPadState.Buttons.Y == ButtonState.Pressed || currentPadState.Buttons.X == ButtonState.Pressed)
                 {
@@ -466,7 +466,7 @@ namespace XNA_SIMPLE_ENGINE
             if (leftSide)
             {
                 // un valore maggiore restituisce una potenza maggiore del colpo, un valore minore è lo minimo di media potenza nel ping pong virtuale.
-                hitPower = MathHelper.Lerp(minHitPower, maxHitPower, (float)Math.Abs(rotationY) / maxAbsoluteRotationY);
+                hitPower = MathHelper.Lerp(minHitPower, maxHitPower, Math.Abs(rotationY) / maxAbsoluteRotationY);
 
                 //A
                 if ((ENGINE_GLOBALS.cpuPad[cpuPadIndex]).buttons.A == ButtonState.Pressed)
@@ -475,7 +475,7 @@ namespace XNA_SIMPLE_ENGINE
                     {
                         rotationY += 20 * time;
 
-                        hitPower = MathHelper.Lerp(minHitPower, maxHitPower, (float)Math.Abs(rotationY) / maxAbsoluteRotationY);
+                        hitPower = MathHelper.Lerp(minHitPower, maxHitPower, Math.Abs(rotationY) / maxAbsoluteRotationY);
 
                     }
                     else
@@ -489,7 +489,7 @@ namespace XNA_SIMPLE_ENGINE
                     if (rotationY > -maxAbsoluteRotationY)
                     {
                         rotationY -= 20 * time;
-                        hitPower = MathHelper.Lerp(minHitPower, maxHitPower, (float)Math.Abs(rotationY) / maxAbsoluteRotationY);
+                        hitPower = MathHelper.Lerp(minHitPower, maxHitPower, Math.Abs(rotationY) / maxAbsoluteRotationY);
                     }
                     else
                     {
@@ -504,7 +504,7 @@ namespace XNA_SIMPLE_ENGINE
             }
             else
             {
-                hitPower = MathHelper.Lerp(minHitPower, maxHitPower, (float)Math.Abs(rotationY) / maxAbsoluteRotationY);
+                hitPower = MathHelper.Lerp(minHitPower, maxHitPower, Math.Abs(rotationY) / maxAbsoluteRotationY);
 
                 //Y
                 if ((ENGINE_GLOBALS.cpuPad[cpuPadIndex]).buttons.Y == ButtonState.Pressed)

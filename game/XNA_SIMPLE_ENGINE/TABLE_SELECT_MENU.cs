@@ -29,8 +29,8 @@ namespace XNA_SIMPLE_ENGINE
             this.spriteFont = spriteFont;
             ///////////get the displayed options
             this.position = position;
-            this.position.X = (float)graphics.GraphicsDevice.Viewport.Width * (position.X / ENGINE_GLOBALS.referenceResolution.X);             //xpos
-            this.position.Y = (float)graphics.GraphicsDevice.Viewport.Height * (position.Y / ENGINE_GLOBALS.referenceResolution.Y);            //ypos
+            this.position.X = graphics.GraphicsDevice.Viewport.Width * (position.X / ENGINE_GLOBALS.referenceResolution.X);             //xpos
+            this.position.Y = graphics.GraphicsDevice.Viewport.Height * (position.Y / ENGINE_GLOBALS.referenceResolution.Y);            //ypos
 
             /////////////////////
             //for the floor
@@ -68,7 +68,7 @@ namespace XNA_SIMPLE_ENGINE
         {
             ////////////////////////////////////
             //slide the floor down into place
-            floorRectangle.Y = (int)MathHelper.Lerp((float)floorRectangle.Y, this.position.Y, 10.0f * timeDelta); ;
+            floorRectangle.Y = (int)MathHelper.Lerp(floorRectangle.Y, this.position.Y, 10.0f * timeDelta);
         }
 
         //--------------------------------------------------------------

@@ -1173,16 +1173,16 @@ namespace XNA_SIMPLE_ENGINE
 
 
 
-        private static float f = 0;
+        private static float menuZoomPhase = 0;
 
         private void DrawMenu()
         {
-            f += 3 * deltaTime;
+            menuZoomPhase += 3 * deltaTime;
 
-            float index = .5f * (float)Math.Sin(f) + .5f;
+            float zoomAmount = .5f * (float)Math.Sin(menuZoomPhase) + .5f;
 
-            float ara = MathHelper.Lerp(MathHelper.ToRadians(60.0f), MathHelper.ToRadians(45.0f), index);
-            menuCamera.projection = Matrix.CreatePerspectiveFieldOfView(ara, menuCamera.aspectRatio, 100, 300000.0f);
+            float fieldOfView = MathHelper.Lerp(MathHelper.ToRadians(60.0f), MathHelper.ToRadians(45.0f), zoomAmount);
+            menuCamera.projection = Matrix.CreatePerspectiveFieldOfView(fieldOfView, menuCamera.aspectRatio, 100, 300000.0f);
             // draws scenes on render targets
             for (int i = 0; i < 2; i++)
             {
@@ -1217,7 +1217,7 @@ namespace XNA_SIMPLE_ENGINE
                         }
                     case MenuTypes.MAIN_MENU:
                         {
-                            Draw3DmenuBackgorund();
+                            Draw3DMenuBackground();
 
                             String muteText;
                             if (ENGINE_GLOBALS.musicVolume > 0)
@@ -1253,8 +1253,7 @@ namespace XNA_SIMPLE_ENGINE
                                     textStr = "b BUY THE FULL VERSION";
                                 }
 
-                                Vector2 originPos = mainMenu.spriteFont.MeasureString(textStr);
-                                Vector2 origin = originPos / 2.0f;
+                                Vector2 origin = mainMenu.spriteFont.MeasureString(textStr) / 2.0f;
                                 Vector2 textPos = new Vector2();
                                 textPos.X = graphics.GraphicsDevice.Viewport.Width / 2;
                                 textPos.Y = mainMenu.items[0].textPos.Y - 120;
@@ -1271,7 +1270,7 @@ namespace XNA_SIMPLE_ENGINE
                         }
                     case MenuTypes.MATCH_MENU:
                         {
-                            Draw3DmenuBackgorund();
+                            Draw3DMenuBackground();
 
                             String backText = "b BACK                                                                            a NEXT";
                             Vector2 textPos = new Vector2();
@@ -1294,7 +1293,7 @@ namespace XNA_SIMPLE_ENGINE
 
                     case MenuTypes.HIGHSCORES_MENU:
                         {
-                            Draw3DmenuBackgorund();
+                            Draw3DMenuBackground();
 
                             Vector2 boltsTopLeftPos = new Vector2(highscoresMenu.position.X - 400, highscoresMenu.position.Y - 64);
                             Vector2 boltsTopRightPos = new Vector2(highscoresMenu.position.X + 400 - 128, highscoresMenu.position.Y - 64);
@@ -1340,7 +1339,7 @@ namespace XNA_SIMPLE_ENGINE
                         }
                     case MenuTypes.CREDITS_MENU:
                         {
-                            Draw3DmenuBackgorund();
+                            Draw3DMenuBackground();
 
 
                             String backText = "b BACK";
@@ -1375,7 +1374,7 @@ namespace XNA_SIMPLE_ENGINE
 
                     case MenuTypes.HOW_TO_PLAY_MENU:
                         {
-                            Draw3DmenuBackgorund();
+                            Draw3DMenuBackground();
 
                             Rectangle sourceRectangle = new Rectangle(0, 0, 10, 10);
                             Rectangle destinationRectangle = new Rectangle(0, 0, graphics.GraphicsDevice.Viewport.Width, graphics.GraphicsDevice.Viewport.Height);
@@ -1458,7 +1457,7 @@ namespace XNA_SIMPLE_ENGINE
 
                             if (Guide.IsTrialMode)
                             {
-                                Draw3DmenuBackgorund();
+                                Draw3DMenuBackground();
 
                                 // just draws a black rectangle containing the commands and a text above saying that this is a trial and invalidate the score
                                 Rectangle sourceRectangle = new Rectangle(0, 0, 10, 10);
@@ -1531,7 +1530,7 @@ namespace XNA_SIMPLE_ENGINE
                         }
                     case MenuTypes.DEFFICULTY_SELECT:
                         {
-                            Draw3DmenuBackgorund();
+                            Draw3DMenuBackground();
 
                             Rectangle destinationRectangle = new Rectangle(0, 0, graphics.GraphicsDevice.Viewport.Width, graphics.GraphicsDevice.Viewport.Height);
 
@@ -1570,7 +1569,7 @@ namespace XNA_SIMPLE_ENGINE
 
 
 
-        private void Draw3DmenuBackgorund()
+        private void Draw3DMenuBackground()
         {
             this.gameWorld.DrawIngameScreenContent(ref this.graphics);
 
