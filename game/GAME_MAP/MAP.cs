@@ -153,7 +153,7 @@ namespace GAME_MAP {
                         if (body.lights[z].collisionSphere.Intersects(body.staticObjects[i].worldBox)) {
                             body.staticObjects[i].collidingLightIndices[collidingLightsCount] = z;
                             collidingLightsCount++;
-                            if (collidingLightsCount == MAP.maxCollidingLights - 1) break;
+                            if (collidingLightsCount == MAP.maxCollidingLights) break;
                         }
                     }
 
@@ -409,6 +409,7 @@ namespace GAME_MAP {
                     }
                     graphics.GraphicsDevice.SetRenderTarget(0, defaultRenderTarget as RenderTarget2D);
                     head.cubemapGenerators[i].cubemap = head.cubemapGenerators[i].CubeRenderTarget.GetTexture();
+                    graphics.GraphicsDevice.DepthStencilBuffer.Dispose();
                 }
 
                 graphics.GraphicsDevice.SetRenderTarget(0, defaultRenderTarget as RenderTarget2D);

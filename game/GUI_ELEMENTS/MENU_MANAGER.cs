@@ -577,11 +577,14 @@ namespace GUI_ELEMENTS
             waveBank.Dispose();
             audioEngine.Dispose();
             content.Unload();
+            GC.SuppressFinalize(this);
         }
 
         ~MENU_MANAGER()
         {
-            Unload();
+            // a constructor that failed before the sound bank leaves nothing to unload
+            if (soundBank != null)
+                Unload();
         }
     }
 }

@@ -197,7 +197,7 @@ namespace XNA_SIMPLE_ENGINE
             ref BoundingSphere desiredVisibleSphere)
         {
             distanceToCenter = desiredVisibleSphere.Radius / (float)Math.Sin(MathHelper.Pi / 8);
-            if (distanceToCenter < 50) distanceToCenter = 200;
+            if (distanceToCenter < 50) distanceToCenter = 50;
             if (distanceToCenter > 900) distanceToCenter = 900;
 
             newPosition = desiredVisibleSphere.Center;

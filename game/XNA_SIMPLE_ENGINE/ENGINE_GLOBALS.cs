@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading;
 using System.Xml.Serialization;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
@@ -173,8 +174,7 @@ namespace XNA_SIMPLE_ENGINE
             if (index < gamersData.Length && gamersData[index].signedInGamer != null)
             {
                 gamersData[index].gamerProfile = gamersData[index].signedInGamer.EndGetProfile(result);
-                profilesToLoad--;
-                if (profilesToLoad == 0)
+                if (Interlocked.Decrement(ref profilesToLoad) == 0)
                     gamersDataLoaded = true;
             }
         }

@@ -676,7 +676,7 @@ namespace XNA_SIMPLE_ENGINE
                 if (speedX > 0)
                     time = distanceX / speedX;
                 else
-                    time = float.MaxValue / 2 + Math.Abs(distanceX);
+                    time = 1000000 + Math.Abs(distanceX);
                 if (time >= 0 && time < bestTime)
                 {
                     bestTime = time;
@@ -1751,6 +1751,10 @@ namespace XNA_SIMPLE_ENGINE
         {
             gameAudio.StopAllSounds();
             gameAudio.Dispose();
+            ingameScreenRenderTarget.Dispose();
+            distortionRenderTarget.Dispose();
+            trailVertexDeclaration.Dispose();
+            gameGui.spritebatch.Dispose();
             content.Unload();
         }
     }

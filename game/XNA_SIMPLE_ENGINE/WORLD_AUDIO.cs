@@ -267,6 +267,10 @@ namespace XNA_SIMPLE_ENGINE
             {
                 ballHit.Stop(AudioStopOptions.Immediate);
             }
+            if (!ballsCollision.IsStopped)
+            {
+                ballsCollision.Stop(AudioStopOptions.Immediate);
+            }
             if (!bumperHit.IsStopped)
             {
                 bumperHit.Stop(AudioStopOptions.Immediate);

@@ -1012,7 +1012,7 @@ namespace XNA_SIMPLE_ENGINE
                                     menuFadeAnimation = true;
                                     menuFadeAmount = 0;
                                     nextMenu = MenuTypes.MATCH_MENU;
-                                    mainMenu.Initialize(ref graphics);
+                                    matchMenu.Initialize(ref graphics);
                                 }
 
                                 // only the full version allows to swap the playing field
@@ -1328,7 +1328,7 @@ namespace XNA_SIMPLE_ENGINE
                             spriteBatch.Draw(boltTexture, boltsTopLeftPos, Color.White);
                             spriteBatch.Draw(boltTexture, boltsTopRightPos, null, Color.White, 0.0f, Vector2.Zero, 1.0f, SpriteEffects.FlipHorizontally, 0.0f);
                             spriteBatch.Draw(boltTexture, boltsDownLeftPos, null, Color.White, 0.0f, Vector2.Zero, 1.0f, SpriteEffects.FlipVertically, 0.0f);
-                            spriteBatch.Draw(boltTexture, boltsDownRightPos, null, Color.White, 0.0f, Vector2.Zero, 1.0f, SpriteEffects.FlipVertically, 0.0f);
+                            spriteBatch.Draw(boltTexture, boltsDownRightPos, null, Color.White, 0.0f, Vector2.Zero, 1.0f, SpriteEffects.FlipHorizontally | SpriteEffects.FlipVertically, 0.0f);
 
 
                             spriteBatch.DrawString(mainMenu.spriteFont, backText, textPos, Color.White, 0, Vector2.Zero, 0.6f, SpriteEffects.None, 0);

@@ -158,6 +158,8 @@ namespace Microsoft.Xna.Framework.Graphics
         public int CreationNumber = ++created;
         public MultiSampleType MultiSampleType;
         public int MultiSampleQuality;
+
+        public void Dispose() { }
     }
 
     public class RenderTarget2D : RenderTarget
@@ -195,6 +197,8 @@ namespace Microsoft.Xna.Framework.Graphics
             : this(graphicsDevice, width, height, format, MultiSampleType.None, 0) { }
 
         public DepthStencilBuffer(GraphicsDevice graphicsDevice, int width, int height, DepthFormat format, MultiSampleType multiSampleType, int multiSampleQuality) { }
+
+        public void Dispose() { }
     }
 
     public enum VertexElementFormat { Single, Vector2, Vector3, Color }
@@ -209,6 +213,8 @@ namespace Microsoft.Xna.Framework.Graphics
     public class VertexDeclaration
     {
         public VertexDeclaration(GraphicsDevice graphicsDevice, VertexElement[] elements) { }
+
+        public void Dispose() { }
     }
 
     public struct VertexPositionTexture
